@@ -1,0 +1,187 @@
+using UnityEngine;
+using UnityEngine.UI;
+using System.Collections;
+
+public class MissionsUIController : MonoBehaviour
+{
+	public GameObject container;
+	public GameObject scrollContent;
+
+	public Sprite spriteGrayButtonDisabled;
+	public Sprite spriteGrayButton;
+	public Sprite spriteYellowButton;
+	public Texture scrollTexture;
+
+	float last_time;
+
+	static MissionsUIController _instance;
+
+	public static MissionsUIController instance
+	{
+		get 
+		{
+			if(_instance == null)
+			{
+				_instance = FindObjectOfType<MissionsUIController>();
+			}
+			
+			return _instance;
+		}
+	}
+
+	public static bool isOpen
+	{
+		get { return instance.container.activeSelf; }
+	}
+
+	void Update()
+	{
+		// Re-fits the cell width at most every 0.2 s rather than every frame, so the list follows
+		// size changes of its parent.
+		if(Time.time-last_time > 0.2)
+		{
+			ResizeScrollWidth();
+			last_time = Time.time;
+		}
+	}
+
+	void ResizeScrollWidth()
+	{
+		float width = scrollContent.transform.parent.GetComponent<RectTransform>().rect.width;		
+		// Each cell is the parent's width less 20, with a fixed height.
+		scrollContent.GetComponent<GridLayoutGroup>().cellSize = new Vector2(width-20, 75.1f);
+	}
+
+	void Start()
+	{
+		int currentMissionId = DataController.instance.currentMissionId;
+
+		MissionsController.Mission[] missions = MissionsController.instance.missions;
+		ResizeScrollWidth();
+		// Builds one row per mission from the prefab. Missions below the current id show a check
+		// mark and no play button. The current mission shows the play button and a scrolling
+		// background. Later missions show neither.
+		for(int i=0; i<missions.Length; i++)
+		{
+			GameObject missionItem = Instantiate(Resources.Load("UI/MissionPanelItem") as GameObject) as GameObject;
+			
+			Transform butonPlay = missionItem.transform.Find("buttonPlay");
+			
+			Transform missionTitle = missionItem.transform.Find("title");
+			Text string_missionTitle = missionTitle.GetComponent<Text>();
+			string_missionTitle.text = missions[i].title;
+			
+			Transform awardCoinAmount = missionItem.transform.Find("awardPanel/amount");
+			Text string_awardCoinAmount = awardCoinAmount.GetComponent<Text>();
+			string_awardCoinAmount.text = missions[i].prizeCoin.ToString();
+			
+			// Copied into a per-iteration local so that each listener captures its own id rather
+			// than the loop variable.
+			int missionId = missions[i].id;
+			butonPlay.GetComponent<Button>().onClick.AddListener(() => {
+				buttonMissionsPlayClicked(missionItem, missionId);
+			});
+			
+			Transform butonCheck = missionItem.transform.Find("iconCheck");
+			Image butonCheckImage = butonCheck.GetComponent<Image>();
+			
+			bool butonCheckEnabled = false;
+			if(currentMissionId > missions[i].id)
+			{
+				butonCheckEnabled = true;
+			}
+			
+			butonCheckImage.enabled = butonCheckEnabled;
+			butonPlay.gameObject.SetActive(!butonCheckEnabled);
+			
+			if(currentMissionId < missions[i].id)
+			{
+				butonPlay.gameObject.SetActive(false);
+				butonCheckImage.enabled = false;
+			}
+			
+			RawImage bg = missionItem.GetComponent<RawImage>();
+			if(currentMissionId == missions[i].id)
+			{
+				bg.texture = scrollTexture;
+				bg.color = new Color32(41,41,41, 255);
+				missionItem.GetComponent<ScrollRawImage>().enabled = true;
+			}
+			else
+			{
+				bg.texture = null;
+				bg.color = new Color32(42,42,42, 255);
+				missionItem.GetComponent<ScrollRawImage>().enabled = false;
+			}
+			
+			Transform missionNumber = missionItem.transform.Find("iconAreaLeft/number");
+			Text string_missionNumber = missionNumber.GetComponent<Text>();
+			string_missionNumber.text = missions[i].id.ToString();
+			
+			missionItem.transform.SetParent(scrollContent.transform);
+			missionItem.transform.localPosition = Vector3.zero;
+			missionItem.transform.localScale = new Vector3(1f, 1f, 1f);
+		}
+	}
+
+	/// <summary>
+	/// Waits until the end of the frame before showing the container.
+	/// </summary>
+	public IEnumerator displayDelayed()
+	{
+		yield return new WaitForEndOfFrame();
+		container.SetActive(true);
+	}
+
+	public static void display()
+	{
+		instance.StartCoroutine(instance.displayDelayed());
+	}
+	
+	public void buttonCloseClicked()
+	{
+		MenuSoundController.instance.playFromPool(AudioType.UI_CLICK);
+		hide();
+	}
+	
+	public void buttonMissionsPlayClicked(GameObject missionObj, int missionId)
+	{
+		MenuSoundController.instance.playFromPool(AudioType.UI_CLICK);
+		
+		MissionsController.Mission mission = MissionsController.instance.GetMissionById(missionId);
+		
+		if(mission != null)
+		{
+			Transform butonPlay = missionObj.transform.Find("buttonPlay");
+			hide();
+			
+			MissionsController.MissionRules rules = mission.GetRules();
+			
+			LaneType laneType = LaneType.FOURLANES;
+			// Missions with a wrong-lane rule are played on the two-lane road, and all others on
+			// four lanes.
+			if(rules.IsRuleExist(MissionsController.RuleType.WrongLaneTime))
+			{
+				laneType = LaneType.TWOLANES;
+			}
+			
+			ApplicationController.gameType = GameType.MISSIONS;
+			ApplicationController.laneType  = laneType;
+			
+			LoadingController.display();
+			MenuSoundController.stopMenuMusic();
+
+			string[] levels = { "village", "desert", "city", "winter" };
+			System.Random random = new System.Random();
+			// The upper bound of Random.Next is exclusive, so the index is 0, 1 or 2.
+			ApplicationController.selectedLevel = levels[random.Next(0,3)];
+
+			Application.LoadLevel("game");
+		}
+	}
+	
+	public void hide()
+	{
+		container.SetActive(false);
+	}
+}
