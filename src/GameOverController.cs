@@ -256,9 +256,9 @@ public class GameOverController : MonoBehaviour {
 		}
 		
 		if (GarnodorTools.PGS.IsSignedIn) {
-			// Distance is cast to long before multiplying, so the fraction is dropped first.
-			// Example: 2.7 km submits 200.
-			GarnodorTools.PGS.SubmitScore("LEADERBOARD_ID_DISTANCE", (long) GameController.getFinalDistance() * 100, string.Empty);
+			// Distance is multiplied before the cast, so the fraction counts. Example: 2.7 km
+			// submits 270.
+			GarnodorTools.PGS.SubmitScore("LEADERBOARD_ID_DISTANCE", (long) (GameController.getFinalDistance() * 100), string.Empty);
 		}
 
 		if (DataController.instance.shouldDisplayInterstitials) {

@@ -173,8 +173,8 @@ public class MissionsUIController : MonoBehaviour
 
 			string[] levels = { "village", "desert", "city", "winter" };
 			System.Random random = new System.Random();
-			// The upper bound of Random.Next is exclusive, so the index is 0, 1 or 2.
-			ApplicationController.selectedLevel = levels[random.Next(0,3)];
+			// The upper bound of Random.Next is exclusive, so every one of the four levels can be picked.
+			ApplicationController.selectedLevel = levels[random.Next(0,levels.Length)];
 
 			Application.LoadLevel("game");
 		}

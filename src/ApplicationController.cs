@@ -1,0 +1,211 @@
+using UnityEngine;
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+[Serializable]
+public class StarterPack
+{
+	public int duration = 3 * 86400;
+	public int coins = 20000;
+}
+
+[Serializable]
+public class FreeOfferData
+{
+	public FreeOfferType type;
+	public int coins;
+	public string appIcon;
+	public string url;
+}
+
+/// <summary>
+/// Settings the game's server can change; the defaults hold until it answers.
+/// </summary>
+[Serializable]
+public class SyncedData
+{
+	public bool multiplayerEnabled = true;
+	public int multiplayerCarLimit = 2;
+	public int freeCoinsForMultiplayer = 5000;
+	public float rematchMaxDiff = 10f;
+	public float rematchPercent = 50f;
+	public int emailBatchInterval = 86400;
+	public bool newVersion = false;
+	public StarterPack starterPack = new StarterPack();
+	public List<FreeOfferData> offers = new List<FreeOfferData>();
+	public List<RoomType> rooms = new List<RoomType>();
+}
+
+/// <summary>
+/// The server's answer to a sync.
+/// </summary>
+[Serializable]
+public class SyncAnswer
+{
+	public int user_id;
+	public string pass;
+	public SyncedData syncedData;
+}
+
+/// <summary>
+/// Lives on the app object that is kept across scenes: the car list, the choices for the next
+/// race and the synced settings.
+/// </summary>
+public class ApplicationController : MonoBehaviour
+{
+	[Serializable]
+	class CarList
+	{
+		public List<CarData> cars;
+	}
+
+	public static GameType gameType = GameType.RACE;
+	public static LaneType laneType = LaneType.FOURLANES;
+	public static string selectedLevel = "village";
+	public static string selectedCar;
+	public static bool shouldForwardToStore;
+	public static bool shouldForwardToRooms;
+
+	static ApplicationController _instance;
+
+	public static ApplicationController instance
+	{
+		get
+		{
+			if (_instance == null)
+			{
+				_instance = FindObjectOfType<ApplicationController>();
+			}
+			return _instance;
+		}
+	}
+
+	public List<CarData> cars = new List<CarData>();
+	public SyncedData syncedData = new SyncedData();
+
+	void Awake()
+	{
+		if (_instance != null && _instance != this)
+		{
+			Destroy(gameObject);
+			return;
+		}
+		_instance = this;
+		DontDestroyOnLoad(gameObject);
+		loadCars();
+
+		DataController data = DataController.instance;
+		data.launchCount++;
+		if (data.installTimeStamp == 0)
+		{
+			data.installTimeStamp = Utilities.currentTimestamp;
+		}
+		if (selectedCar == null)
+		{
+			selectedCar = data.lastSelectedCarModel;
+		}
+	}
+
+	void Start()
+	{
+		StartCoroutine(sync());
+	}
+
+	void loadCars()
+	{
+		TextAsset text = Resources.Load<TextAsset>("cars");
+		CarList list = text != null ? JsonUtility.FromJson<CarList>(text.text) : null;
+		cars = list != null && list.cars != null ? list.cars : new List<CarData>();
+		for (int i = 0; i < cars.Count; i++)
+		{
+			CarData car = cars[i];
+			car.index = i;
+			setIndexes(car.availableColors);
+			setIndexes(car.availableDecals);
+			setIndexes(car.availableTires);
+		}
+	}
+
+	static void setIndexes(GarageItem[] items)
+	{
+		for (int i = 0; items != null && i < items.Length; i++)
+		{
+			items[i].index = i;
+		}
+	}
+
+	/// <summary>
+	/// Sends the player's id to the server and takes the settings it answers; on any failure the
+	/// current settings stay.
+	/// </summary>
+	IEnumerator sync()
+	{
+		WWWForm form = new WWWForm();
+		form.AddField("user_id", DataController.instance.user_id);
+		form.AddField("pass", DataController.instance.pass);
+		form.AddField("versionCode", Constants.versionCode);
+		WWW www = new WWW(Constants.urlSync, form);
+		yield return www;
+
+		if (!string.IsNullOrEmpty(www.error))
+		{
+			Debug.Log("sync failed: " + www.error);
+			yield break;
+		}
+		SyncAnswer answer = null;
+		try
+		{
+			answer = JsonUtility.FromJson<SyncAnswer>(www.text);
+		}
+		catch (Exception e)
+		{
+			Debug.Log("sync answer unreadable: " + e.Message);
+		}
+		if (answer == null)
+		{
+			yield break;
+		}
+		if (answer.user_id != 0)
+		{
+			DataController.instance.user_id = answer.user_id;
+			DataController.instance.pass = answer.pass;
+		}
+		if (answer.syncedData != null)
+		{
+			syncedData = answer.syncedData;
+		}
+	}
+
+	public static CarData getCarWithModel(string model)
+	{
+		foreach (CarData car in instance.cars)
+		{
+			if (car.model == model)
+			{
+				return car;
+			}
+		}
+		return null;
+	}
+
+	public static void cacheInterstitial()
+	{
+		GarnodorTools.Mediation.CacheInterstitial();
+	}
+
+	public static void displayInterstitial()
+	{
+		GarnodorTools.Mediation.ShowInterstitial();
+	}
+
+	public static void displayBanner()
+	{
+		GarnodorTools.Mediation.ShowBanner();
+	}
+
+	public static void hideBanner()
+	{
+		GarnodorTools.Mediation.HideBanner();
+	}
+}

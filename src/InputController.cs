@@ -1,0 +1,69 @@
+using UnityEngine;
+
+public class InputController : MonoBehaviour
+{
+	public delegate void InputHandler ();
+
+	public static event InputHandler nitroPressed;
+	public static event InputHandler nitroReleased;
+	public static event InputHandler brakeButtonPressed;
+	public static event InputHandler brakeButtonReleased;
+	public static event InputHandler pausePressed;
+	public static event InputHandler resumePressed;
+	public static event InputHandler settingsPressed;
+	public static event InputHandler restartPressed;
+	public static event InputHandler homePressed;
+	public static event InputHandler highScoresPressed;
+
+	public static bool isGasPressed;
+	public static bool isBrakePressed;
+
+	private static InputController _instance;
+	public static InputController instance {
+		get {
+			if (_instance == null) {
+				_instance = FindObjectOfType<InputController> ();
+			}
+			return _instance;
+		}
+	}
+
+	public ControlMode controlMode {
+		get { return DataController.instance.controlMode; }
+	}
+
+	// Tilt steering: the phone's sideways tilt, -1 (left) to 1 (right).
+	public static float steer {
+		get { return Mathf.Clamp (Input.acceleration.x, -1f, 1f); }
+	}
+
+	static void raise (InputHandler handler)
+	{
+		if (handler != null)
+			handler ();
+	}
+
+	public void gasDown () { isGasPressed = true; }
+	public void gasUp () { isGasPressed = false; }
+
+	public void brakeDown ()
+	{
+		isBrakePressed = true;
+		raise (brakeButtonPressed);
+	}
+
+	public void brakeUp ()
+	{
+		isBrakePressed = false;
+		raise (brakeButtonReleased);
+	}
+
+	public void nitroDown () { raise (nitroPressed); }
+	public void nitroUp () { raise (nitroReleased); }
+	public void pauseClicked () { raise (pausePressed); }
+	public void resumeClicked () { raise (resumePressed); }
+	public void settingsClicked () { raise (settingsPressed); }
+	public void restartClicked () { raise (restartPressed); }
+	public void homeClicked () { raise (homePressed); }
+	public void highScoresClicked () { raise (highScoresPressed); }
+}

@@ -1,0 +1,41 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+/// <summary>
+/// Multiplayer traffic: the same cars on both sides of a race. Car i starts at z = 80 + 45 i, in
+/// a lane and at a speed fixed by i, and is aiControllers[i] (its multiplayerIndex).
+/// </summary>
+public class MultiPlayerTrafficController : MonoBehaviour
+{
+	public List<AIController> aiControllers = new List<AIController> ();
+
+	static readonly string[] models = { "Sedan_1A", "Bus_1A", "Sedan_1A", "Interceptor_1A", "Sedan_1A", "Bus_1B" };
+	static readonly float[] lanes = { -5.25f, -1.75f, 1.75f, 5.25f };
+	static readonly int[] lanePattern = { 1, 2, 0, 3, 2, 1, 3, 0, 2, 1, 0 };
+
+	void Awake ()
+	{
+		// Spawning starts when GameController.carReady enables this.
+		enabled = false;
+	}
+
+	void Start ()
+	{
+		float target = MultiplayerConnection.SelectedRoomType.TargetDistance;
+		int count = (int)((Mathf.Max (target, 1f) * 1000 + 400 - 80) / 45) + 1;
+		Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject> ();
+		for (int i = 0; i < count; i++) {
+			string model = models [i % models.Length];
+			if (!prefabs.ContainsKey (model)) {
+				prefabs [model] = Resources.Load<GameObject> ("Traffic/" + model);
+			}
+			GameObject go = Instantiate (prefabs [model]) as GameObject;
+			go.name = model;
+			go.transform.SetParent (transform, false);
+			AIController ai = go.GetComponent<AIController> ();
+			ai.init (new Vector3 (lanes [lanePattern [i % lanePattern.Length]], 0, 80 + i * 45), 50 + 10 * ((i * 3) % 5), 1);
+			ai.multiplayerIndex = i;
+			aiControllers.Add (ai);
+		}
+	}
+}

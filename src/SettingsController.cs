@@ -1,0 +1,62 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// The settings screen, in the menu and in the race: the graphics quality, kept.
+/// </summary>
+public class SettingsController : MonoBehaviour
+{
+	private static SettingsController _instance;
+	public static SettingsController instance
+	{
+		get
+		{
+			if (_instance == null)
+			{
+				_instance = FindObjectOfType<SettingsController>();
+			}
+			return _instance;
+		}
+	}
+
+	public GameObject container;
+	public Text qualityLabel;
+
+	private static readonly string[] qualityNames = { "Low", "Medium", "High" };
+
+	public static bool isOpen
+	{
+		get { return instance.container.activeSelf; }
+	}
+
+	public static void display()
+	{
+		instance.updateLabels();
+		instance.container.SetActive(true);
+		GarnodorTools.Analytics.LogScreen("Settings");
+	}
+
+	private void updateLabels()
+	{
+		qualityLabel.text = qualityNames[Mathf.Clamp(DataController.instance.qualityLevel, 0, 2)];
+	}
+
+	// 0 low, 1 medium, 2 high
+	public void buttonQualityClicked(int level)
+	{
+		MenuSoundController.instance.playFromPool(AudioType.UI_CLICK);
+		DataController.instance.qualityLevel = Mathf.Clamp(level, 0, 2);
+		updateLabels();
+	}
+
+	public void buttonCloseClicked()
+	{
+		MenuSoundController.instance.playFromPool(AudioType.UI_CLICK);
+		hide();
+	}
+
+	public void hide()
+	{
+		container.SetActive(false);
+	}
+}

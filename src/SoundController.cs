@@ -1,0 +1,143 @@
+using UnityEngine;
+using System.Collections;
+
+/// <summary>
+/// Race sounds: the engine (pitch follows the rpm), the nitro, and a pool for one-shot effects.
+/// </summary>
+public class SoundController : MonoBehaviour
+{
+	private static SoundController _instance;
+	public static SoundController instance
+	{
+		get
+		{
+			if (_instance == null)
+			{
+				_instance = FindObjectOfType<SoundController>();
+			}
+			return _instance;
+		}
+	}
+
+	public AudioSource engineSource;
+	public AudioSource nitroSource;
+	public AudioClip engineClip;
+	public AudioClip nitroClip;
+	// one clip per AudioType, indexed by its value
+	public AudioClip[] clips = new AudioClip[9];
+	public int poolSize = 4;
+	public float idleRPM = 1000f;
+	public float maxRPM = 8000f;
+	public float minEnginePitch = 0.6f;
+	public float maxEnginePitch = 2f;
+	public float slowMotionPitch = 0.5f;
+	public float fadeDuration = 1f;
+
+	private AudioSource[] pool;
+	private int nextPoolIndex;
+	private float pitchFactor = 1f;
+	private IEnumerator fadeEnumerator;
+
+	void Awake()
+	{
+		pool = new AudioSource[poolSize];
+		for (int i = 0; i < poolSize; i++)
+		{
+			pool[i] = gameObject.AddComponent<AudioSource>();
+		}
+	}
+
+	void OnEnable()
+	{
+		GameController.gameRestarted += resetEngineVolume;
+		engineSource.clip = engineClip;
+		engineSource.loop = true;
+		resetEngineVolume();
+		engineSource.Play();
+	}
+
+	void OnDisable()
+	{
+		GameController.gameRestarted -= resetEngineVolume;
+		engineSource.Stop();
+		nitroSource.Stop();
+	}
+
+	void Update()
+	{
+		CarController car = GameController.carController;
+		if (car != null)
+		{
+			engineSource.pitch = Mathf.Lerp(minEnginePitch, maxEnginePitch, (car.currentRPM - idleRPM) / (maxRPM - idleRPM)) * pitchFactor;
+		}
+	}
+
+	public void playFromPool(AudioType type)
+	{
+		AudioSource source = pool[nextPoolIndex];
+		nextPoolIndex = (nextPoolIndex + 1) % pool.Length;
+		source.Stop();
+		source.clip = (int)type < clips.Length ? clips[(int)type] : null;
+		source.pitch = pitchFactor;
+		source.Play();
+	}
+
+	public void startNitroSound()
+	{
+		nitroSource.clip = nitroClip;
+		nitroSource.loop = true;
+		nitroSource.pitch = pitchFactor;
+		nitroSource.Play();
+	}
+
+	public void stopNitroSound()
+	{
+		nitroSource.Stop();
+	}
+
+	public void slowDownAudio()
+	{
+		pitchFactor = slowMotionPitch;
+		nitroSource.pitch = pitchFactor;
+	}
+
+	public void endSlowDownAudio()
+	{
+		pitchFactor = 1f;
+		nitroSource.pitch = pitchFactor;
+	}
+
+	public void fadeOutCarEngineVolume()
+	{
+		if (fadeEnumerator != null)
+		{
+			StopCoroutine(fadeEnumerator);
+		}
+		fadeEnumerator = fadeOutEnumerator();
+		StartCoroutine(fadeEnumerator);
+	}
+
+	private IEnumerator fadeOutEnumerator()
+	{
+		// unscaled time, so the fade also ends while the game is frozen
+		float begin = Time.realtimeSinceStartup;
+		float startVolume = engineSource.volume;
+		while (Time.realtimeSinceStartup < begin + fadeDuration)
+		{
+			engineSource.volume = Mathf.Lerp(startVolume, 0f, (Time.realtimeSinceStartup - begin) / fadeDuration);
+			yield return null;
+		}
+		engineSource.volume = 0f;
+		fadeEnumerator = null;
+	}
+
+	private void resetEngineVolume()
+	{
+		if (fadeEnumerator != null)
+		{
+			StopCoroutine(fadeEnumerator);
+			fadeEnumerator = null;
+		}
+		engineSource.volume = 1f;
+	}
+}

@@ -1,0 +1,95 @@
+// Stand-in for the Unity engine: Transform and RectTransform (hierarchy, local and world placement, anchors).
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+	public class Transform : Component, IEnumerable
+	{
+		internal Transform _parent;
+		internal readonly List<Transform> children = new List<Transform>();
+		public Vector3 localPosition;
+		public Quaternion localRotation = Quaternion.identity;
+		public Vector3 localScale = Vector3.one;
+
+		public Transform parent { get => _parent; set => SetParent(value, true); }
+		public Transform root => _parent == null ? this : _parent.root;
+		public int childCount => children.Count;
+		public Transform GetChild(int index) => children[index];
+		public void SetParent(Transform p) => SetParent(p, true);
+		public void SetParent(Transform p, bool worldPositionStays) => EngineHost.SetParent(this, p, worldPositionStays);
+		public Transform Find(string path)
+		{
+			Transform t = this;
+			foreach (var part in path.Split('/'))
+				if ((t = t.children.FirstOrDefault(c => c.name == part)) == null) return null;
+			return t;
+		}
+		public Transform FindChild(string name) => Find(name);
+		public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t._parent) if (t == p) return true; return false; }
+		public int GetSiblingIndex() => _parent == null ? 0 : _parent.children.IndexOf(this);
+		public void SetSiblingIndex(int i) { if (_parent == null) return; _parent.children.Remove(this); _parent.children.Insert(System.Math.Clamp(i, 0, _parent.children.Count), this); }
+		public void SetAsFirstSibling() => SetSiblingIndex(0);
+		public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
+		public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
+
+		internal static Quaternion Inv(Quaternion q) => new Quaternion(-q.x, -q.y, -q.z, q.w);
+		static Vector3 Mul(Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
+		static float Div(float a, float b) => b == 0 ? 0 : a / b;
+		internal static Vector3 Div(Vector3 a, Vector3 b) => new Vector3(Div(a.x, b.x), Div(a.y, b.y), Div(a.z, b.z));
+		public Vector3 TransformPoint(Vector3 v) { var p = localPosition + localRotation * Mul(localScale, v); return _parent == null ? p : _parent.TransformPoint(p); }
+		public Vector3 InverseTransformPoint(Vector3 v) { var p = _parent == null ? v : _parent.InverseTransformPoint(v); return Div(Inv(localRotation) * (p - localPosition), localScale); }
+		public Vector3 TransformDirection(Vector3 v) => rotation * v;
+		public Vector3 InverseTransformDirection(Vector3 v) => Inv(rotation) * v;
+		public Vector3 position
+		{
+			get => _parent == null ? localPosition : _parent.TransformPoint(localPosition);
+			set => localPosition = _parent == null ? value : _parent.InverseTransformPoint(value);
+		}
+		public Quaternion rotation
+		{
+			get => _parent == null ? localRotation : _parent.rotation * localRotation;
+			set => localRotation = _parent == null ? value : Inv(_parent.rotation) * value;
+		}
+		public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
+		public Vector3 localEulerAngles { get => localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
+		public Vector3 lossyScale => _parent == null ? localScale : Mul(_parent.lossyScale, localScale);
+		public Vector3 forward => rotation * Vector3.forward;
+		public Vector3 right => rotation * Vector3.right;
+		public Vector3 up => rotation * Vector3.up;
+		public void Translate(Vector3 v) => position = position + rotation * v;
+		public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z));
+		public void Rotate(Vector3 euler) => localRotation = localRotation * Quaternion.Euler(euler);
+		public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
+
+		internal virtual void CopyFrom(Transform s) { localPosition = s.localPosition; localRotation = s.localRotation; localScale = s.localScale; }
+	}
+
+	public sealed class RectTransform : Transform
+	{
+		public Vector2 anchorMin = new Vector2(0.5f, 0.5f), anchorMax = new Vector2(0.5f, 0.5f);
+		public Vector2 sizeDelta = new Vector2(100, 100), pivot = new Vector2(0.5f, 0.5f), anchoredPosition;
+
+		// Roots are screen-sized; a child is its sizeDelta plus the anchored share of its parent's rect.
+		public Rect rect
+		{
+			get
+			{
+				float w = Screen.width, h = Screen.height;
+				if (_parent is RectTransform p)
+				{
+					var pr = p.rect;
+					w = sizeDelta.x + (anchorMax.x - anchorMin.x) * pr.width;
+					h = sizeDelta.y + (anchorMax.y - anchorMin.y) * pr.height;
+				}
+				return new Rect(-pivot.x * w, -pivot.y * h, w, h);
+			}
+		}
+		internal override void CopyFrom(Transform s)
+		{
+			base.CopyFrom(s);
+			if (s is RectTransform r) { anchorMin = r.anchorMin; anchorMax = r.anchorMax; sizeDelta = r.sizeDelta; pivot = r.pivot; anchoredPosition = r.anchoredPosition; }
+		}
+	}
+}
