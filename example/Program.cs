@@ -84,7 +84,7 @@ public static class Program
 		{
 			for (int i = 0; i < ps.Length; i++)
 			{
-				string s = i == ps.Length - 1 && ps[i].ParameterType == typeof(string) ? string.Join(" ", args.Skip(i)) : i < args.Length ? args[i] : null;
+				string s = i >= args.Length ? null : i == ps.Length - 1 && ps[i].ParameterType == typeof(string) ? string.Join(" ", args.Skip(i)) : args[i];
 				vals[i] = s == null ? ps[i].DefaultValue : Parse(s, ps[i].ParameterType);
 			}
 		}
@@ -126,11 +126,14 @@ public static class Program
 	{
 		var buttons = Tree().Select(g => g.GetComponent<Button>())
 			.Where(b => b != null && b.enabled && b.IsInteractable() && Reachable(b)).ToList();
-		var hit = buttons.FirstOrDefault(b => Label(b) == text) ?? buttons.FirstOrDefault(b =>
+		// "TEXT#n" picks the n-th (from 1) of several buttons that share a label or path.
+		int hash = text.LastIndexOf('#'), nth = 1;
+		if (hash > 0 && int.TryParse(text.Substring(hash + 1), out nth)) text = text.Substring(0, hash); else nth = 1;
+		var hit = buttons.Where(b => Label(b) == text).Skip(nth - 1).FirstOrDefault() ?? buttons.Where(b =>
 		{
 			var p = EngineHost.PathOf(b.gameObject);
 			return p == text || p.EndsWith("/" + text);
-		});
+		}).Skip(nth - 1).FirstOrDefault();
 		if (hit == null) { Console.WriteLine("no button " + text); return; }
 		try { hit.onClick.Invoke(); } catch (Exception e) { EngineHost.LogException(e); }
 	}

@@ -1,10 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>
-/// The continue offer after a crash: a ticket, a rewarded ad, or no; it declines itself when the
-/// countdown runs out.
-/// </summary>
+// The continue offer after a crash: a ticket, a rewarded ad, or no; it declines itself when the countdown runs out.
 public class ExtraLifeUIController : MonoBehaviour
 {
 	private static ExtraLifeUIController _instance;

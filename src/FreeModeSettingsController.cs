@@ -1,9 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>
-/// Free ride's settings, shown before the ride and on restart: the traffic's speed and density.
-/// </summary>
+// Free ride's settings, shown before the ride and on restart: the traffic's speed and density.
 public class FreeModeSettingsController : MonoBehaviour
 {
 	private static FreeModeSettingsController _instance;

@@ -11,7 +11,7 @@ public class MultiPlayerTrafficController : MonoBehaviour
 
 	static readonly string[] models = { "Sedan_1A", "Bus_1A", "Sedan_1A", "Interceptor_1A", "Sedan_1A", "Bus_1B" };
 	static readonly float[] lanes = { -5.25f, -1.75f, 1.75f, 5.25f };
-	static readonly int[] lanePattern = { 1, 2, 0, 3, 2, 1, 3, 0, 2, 1, 0 };
+	static readonly int[] lanePattern = { 0, 3, 1, 2, 3, 0, 2, 1, 0, 3, 2 };
 
 	void Awake ()
 	{

@@ -1,10 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>
-/// The pause menu: the run so far and the resume, restart, home and settings buttons (wired to
-/// InputController in the scene).
-/// </summary>
+// The pause menu: the run so far and the resume, restart, home and settings buttons (wired to InputController in the scene).
 public class PauseController : MonoBehaviour
 {
 	private static PauseController _instance;

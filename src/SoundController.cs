@@ -1,9 +1,7 @@
 using UnityEngine;
 using System.Collections;
 
-/// <summary>
-/// Race sounds: the engine (pitch follows the rpm), the nitro, and a pool for one-shot effects.
-/// </summary>
+// Race sounds: the engine (pitch follows the rpm), the nitro, and a pool for one-shot effects.
 public class SoundController : MonoBehaviour
 {
 	private static SoundController _instance;

@@ -1,14 +1,15 @@
 using UnityEngine;
 
-/// <summary>
-/// The tutorials shown once each: controls before the first race, high speed and nitro during it.
-/// </summary>
+// The tutorials shown once each: controls before the first race, high speed and nitro during it.
 public class TutorialController : MonoBehaviour
 {
 	public delegate void TutorialHandler();
 
 	public static event TutorialHandler tutorialEnded;
+#pragma warning disable 0067
+	// no slow-motion tutorial is shown; GameController still listens
 	public static event TutorialHandler slowMotionTutorialEnded;
+#pragma warning restore 0067
 	public static event TutorialHandler nitroTutorialEnded;
 	public static event TutorialHandler highSpeedTutorialEnded;
 

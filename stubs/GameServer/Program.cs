@@ -219,7 +219,7 @@ public static class GameServerHost
 	}
 }
 
-public static class Program
+public static class ServerProgram
 {
 	public static void Main(string[] args)
 	{

@@ -21,7 +21,7 @@ namespace UnityEngine
 		internal static readonly List<Component> comps = new List<Component>();
 		internal static readonly List<Inv> invokes = new List<Inv>();
 		static readonly List<Coroutine> routines = new List<Coroutine>();
-		static readonly List<(Object o, double due)> destroys = new List<(Object, double)>();
+		static readonly List<Object> destroys = new List<Object>();
 		static readonly Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo>();
 		internal static List<Component> deferred;   // set while a scene or a prefab copy is being built
 		internal static bool assetMode;             // set while a prefab template is read from Resources
@@ -52,9 +52,12 @@ namespace UnityEngine
 		public static void Boot(string scene)
 		{
 			CultureInfo.CurrentCulture = CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
+			deferred = null;
+			// OnDisable/OnDestroy run, so the old world leaves no handlers on static events.
+			foreach (var go in objects.ToArray()) if (!go.destroyed && go.transform.parent == null) DestroyNow(go);
 			foreach (var go in objects) { go.destroyed = true; foreach (var c in go.comps) c.destroyed = true; }
 			objects.Clear(); comps.Clear(); routines.Clear(); invokes.Clear(); destroys.Clear();
-			deferred = null; assetMode = false; pendingLevel = null; tilt = 0;
+			assetMode = false; pendingLevel = null; tilt = 0;
 			keysDown.Clear(); keysNext.Clear();
 			Time.Reset();
 			Random.InitState(1);
@@ -85,8 +88,12 @@ namespace UnityEngine
 			}
 			foreach (var c in snap) if (c.on && c.started && !c.destroyed) Call(c, "LateUpdate");
 			foreach (var co in routines.ToArray()) if (co.eof && !co.done) { co.eof = false; Resume(co); }
-			foreach (var d in destroys.ToArray())
-				if (d.due <= Time.timeD) { destroys.Remove(d); DestroyNow(d.o); }
+			while (destroys.Count > 0)
+			{
+				var d = destroys.ToArray();
+				destroys.Clear();
+				foreach (var o in d) DestroyNow(o);
+			}
 			if (pendingLevel != null)
 			{
 				var n = pendingLevel; pendingLevel = null;
@@ -111,8 +118,6 @@ namespace UnityEngine
 		static void LoadScene(string name)
 		{
 			if (!scenes.TryGetValue(name, out var build)) { Debug.LogError("Scene '" + name + "' couldn't be loaded: not registered"); return; }
-			Application.loadedLevelName = name;
-			Time.levelStart = Time.timeD;
 			var list = deferred = new List<Component>();
 			try { build(); } catch (Exception e) { LogException(e); }
 			Finish(list);
@@ -215,10 +220,10 @@ namespace UnityEngine
 		}
 
 		// ---- destroy ----
-		internal static void Destroy(Object o, float delay)
+		internal static void Destroy(Object o)
 		{
 			if (o is null || o.destroyed) return;
-			if (o is GameObject || o is Component) destroys.Add((o, delay > 0 ? Time.timeD + delay : double.MinValue));
+			if (o is GameObject || o is Component) destroys.Add(o);
 			else o.destroyed = true;
 		}
 
@@ -304,7 +309,7 @@ namespace UnityEngine
 		}
 
 		// ---- Instantiate: a copy of a GameObject tree (live or a prefab template) ----
-		internal static Object Instantiate(Object orig, Transform parent, Vector3? pos = null, Quaternion? rot = null)
+		internal static Object Instantiate(Object orig, Transform parent)
 		{
 			if (orig is null || orig.destroyed) throw new ArgumentException("The Object you want to instantiate is null.");
 			var src = orig as GameObject ?? (orig as Component)?.gameObject;
@@ -316,8 +321,6 @@ namespace UnityEngine
 			var root = CloneTree(src, map, pairs);
 			root.name = src.name + "(Clone)";
 			if (parent != null) SetParent(root.transform, parent, false);
-			if (pos.HasValue) root.transform.position = pos.Value;
-			if (rot.HasValue) root.transform.rotation = rot.Value;
 			foreach (var (s, d) in pairs) CopyFields(s, d, map);
 			if (outer) Finish(list);
 			return orig is Component oc ? (Object)map[oc] : root;
@@ -325,7 +328,7 @@ namespace UnityEngine
 
 		static GameObject CloneTree(GameObject s, Dictionary<object, object> map, List<(Component, Component)> pairs)
 		{
-			var g = new GameObject(s.name) { active = s.active, tag = s.tag, layer = s.layer };
+			var g = new GameObject(s.name) { active = s.active };
 			g.transform.CopyFrom(s.transform);
 			map[s] = g; map[s.transform] = g.transform;
 			foreach (var c in s.comps)
@@ -343,13 +346,13 @@ namespace UnityEngine
 		static bool IsList(Type t) => t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>);
 		static bool SerClass(Type t) => t.IsClass && !t.IsAbstract && !t.IsArray && !typeof(Object).IsAssignableFrom(t)
 			&& !(t.Namespace ?? "").StartsWith("System") && t.IsDefined(typeof(SerializableAttribute), false);
-		static bool Serialized(FieldInfo f) => !f.IsInitOnly && !f.IsLiteral && (f.Attributes & FieldAttributes.NotSerialized) == 0 && (f.IsPublic || f.IsDefined(typeof(SerializeField)));
+		static bool Serialized(FieldInfo f) => !f.IsInitOnly && !f.IsLiteral && !f.IsDefined(typeof(NonSerializedAttribute)) && (f.IsPublic || f.IsDefined(typeof(SerializeField)));
 
 		static void CopyFields(Component s, Component d, Dictionary<object, object> map)
 		{
 			for (var t = s.GetType(); t != typeof(Behaviour) && t != typeof(Component); t = t.BaseType)
 				foreach (var f in t.GetFields(All))
-					if (IsEngine(t) ? (f.Attributes & FieldAttributes.NotSerialized) == 0 : Serialized(f)) f.SetValue(d, Map(f.GetValue(s), map));
+					if (IsEngine(t) ? !f.IsDefined(typeof(NonSerializedAttribute)) : Serialized(f)) f.SetValue(d, Map(f.GetValue(s), map));
 			if (s is Behaviour bs) ((Behaviour)d)._enabled = bs._enabled;
 		}
 

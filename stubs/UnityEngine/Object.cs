@@ -22,17 +22,13 @@ namespace UnityEngine
 		public override bool Equals(object o) => ReferenceEquals(this, o);
 		public override int GetHashCode() => base.GetHashCode();
 		public override string ToString() => name + " (" + GetType().Name + ")";
-		public int GetInstanceID() => GetHashCode();
 		internal Object Copy() => (Object)MemberwiseClone();
 
 		public static Object Instantiate(Object original) => EngineHost.Instantiate(original, null);
 		public static Object Instantiate(Object original, Transform parent) => EngineHost.Instantiate(original, parent);
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => EngineHost.Instantiate(original, null, position, rotation);
 		public static T Instantiate<T>(T original) where T : Object => (T)EngineHost.Instantiate(original, null);
 		public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)EngineHost.Instantiate(original, parent);
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)EngineHost.Instantiate(original, null, position, rotation);
-		public static void Destroy(Object o) => EngineHost.Destroy(o, 0);
-		public static void Destroy(Object o, float t) => EngineHost.Destroy(o, t);
+		public static void Destroy(Object o) => EngineHost.Destroy(o);
 		public static void DontDestroyOnLoad(Object o)
 		{
 			var go = o as GameObject ?? (o as Component)?.gameObject;
@@ -48,31 +44,25 @@ namespace UnityEngine
 	{
 		internal readonly List<Component> comps = new List<Component>();
 		internal bool active = true, isAsset, ddol;
-		public string tag = "Untagged";
-		public int layer;
 		public Transform transform { get; }
 
 		public GameObject() : this("New Game Object") { }
-		public GameObject(string name, params Type[] components)
+		public GameObject(string name)
 		{
 			this.name = name;
 			isAsset = EngineHost.assetMode;
 			if (!isAsset) EngineHost.objects.Add(this);
 			transform = new RectTransform();
 			EngineHost.Attach(this, transform);
-			foreach (var t in components) AddComponent(t);
 		}
 		public GameObject gameObject => this;
 		public bool activeSelf => active;
 		public bool activeInHierarchy => !isAsset && !destroyed && active && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 		public void SetActive(bool value) => EngineHost.SetActive(this, value);
-		public bool CompareTag(string t) => tag == t;
 		public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 		public Component AddComponent(Type t) => EngineHost.AddComponent(this, t);
 		public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
 		public Component GetComponent(Type t) => comps.FirstOrDefault(t.IsInstanceOfType);
-		public T[] GetComponents<T>() => comps.OfType<T>().ToArray();
-		public Component[] GetComponents(Type t) => comps.Where(t.IsInstanceOfType).ToArray();
 		public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false)
 		{
@@ -86,11 +76,6 @@ namespace UnityEngine
 			l.AddRange(g.comps.OfType<T>());
 			foreach (var c in g.transform.children) Collect(c.gameObject, all, l);
 		}
-		public T GetComponentInParent<T>()
-		{
-			for (var t = transform; t != null; t = t.parent) { var c = t.gameObject.GetComponent<T>(); if (c != null) return c; }
-			return default;
-		}
 	}
 
 	public class Component : Object
@@ -100,21 +85,16 @@ namespace UnityEngine
 		public GameObject gameObject => go;
 		public Transform transform => go.transform;
 		public override string name { get => go.name; set => go.name = value; }
-		public string tag { get => go.tag; set => go.tag = value; }
-		public bool CompareTag(string t) => go.tag == t;
 		public T GetComponent<T>() => go.GetComponent<T>();
 		public Component GetComponent(Type t) => go.GetComponent(t);
-		public T[] GetComponents<T>() => go.GetComponents<T>();
 		public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
-		public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
 	}
 
 	public class Behaviour : Component
 	{
 		internal bool _enabled = true;
 		public bool enabled { get => _enabled; set { if (_enabled != value) { _enabled = value; EngineHost.Refresh(this); } } }
-		public bool isActiveAndEnabled => on;
 	}
 
 	public class MonoBehaviour : Behaviour
@@ -128,7 +108,6 @@ namespace UnityEngine
 		public void CancelInvoke(string methodName) => EngineHost.invokes.RemoveAll(i => i.mb == (object)this && i.m == methodName);
 		public bool IsInvoking() => EngineHost.invokes.Any(i => i.mb == (object)this);
 		public bool IsInvoking(string methodName) => EngineHost.invokes.Any(i => i.mb == (object)this && i.m == methodName);
-		public static void print(object message) => Debug.Log(message);
 	}
 
 	public class YieldInstruction { }
@@ -149,8 +128,4 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
 	[AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
 	[AttributeUsage(AttributeTargets.Field)] public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class SpaceAttribute : Attribute { public SpaceAttribute() { } public SpaceAttribute(float height) { } }
-	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)] public sealed class RequireComponent : Attribute { public RequireComponent(Type t) { } }
 }

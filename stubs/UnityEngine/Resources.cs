@@ -67,7 +67,6 @@ namespace UnityEngine
 			var go = new GameObject((string)j["name"] ?? name);
 			if (parent != null) { go.transform._parent = parent; parent.children.Add(go.transform); }
 			go.active = (bool?)j["active"] ?? true;
-			go.tag = (string)j["tag"] ?? go.tag;
 			var t = go.transform;
 			if (j["position"] != null) t.localPosition = (Vector3)Conv(j["position"], typeof(Vector3), t.localPosition, null);
 			if (j["scale"] != null) t.localScale = (Vector3)Conv(j["scale"], typeof(Vector3), t.localScale, null);
@@ -182,7 +181,7 @@ namespace UnityEngine
 				var l = new List<MemberInfo>();
 				for (var x = t; x != null && x != typeof(object); x = x.BaseType)
 					l.InsertRange(0, x.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-						.Where(f => (f.IsPublic || f.IsDefined(typeof(SerializeField))) && (f.Attributes & FieldAttributes.NotSerialized) == 0
+						.Where(f => (f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsDefined(typeof(NonSerializedAttribute))
 							&& !typeof(Object).IsAssignableFrom(f.FieldType) && !typeof(Delegate).IsAssignableFrom(f.FieldType)));
 				return l;
 			}
@@ -195,11 +194,8 @@ namespace UnityEngine
 		}
 		internal static readonly JsonSerializerSettings settings = new JsonSerializerSettings { ContractResolver = new Fields() };
 		internal static readonly JsonSerializer serializer = JsonSerializer.Create(settings);
-		public static string ToJson(object obj) => ToJson(obj, false);
-		public static string ToJson(object obj, bool prettyPrint) => JsonConvert.SerializeObject(obj, prettyPrint ? Formatting.Indented : Formatting.None, settings);
+		public static string ToJson(object obj) => JsonConvert.SerializeObject(obj, settings);
 		public static T FromJson<T>(string json) => JsonConvert.DeserializeObject<T>(json, settings);
-		public static object FromJson(string json, Type type) => JsonConvert.DeserializeObject(json, type, settings);
-		public static void FromJsonOverwrite(string json, object obj) => JsonConvert.PopulateObject(json, obj, settings);
 	}
 
 	public static class PlayerPrefs
@@ -225,7 +221,6 @@ namespace UnityEngine
 		public static void SetString(string key, string value) { D[key] = value ?? ""; Save(); }
 		public static bool HasKey(string key) => D.ContainsKey(key);
 		public static void DeleteKey(string key) { D.Remove(key); Save(); }
-		public static void DeleteAll() { D.Clear(); Save(); }
 		public static void Save()
 		{
 			var d = D;

@@ -27,21 +27,14 @@ namespace UnityEngine
 			return t;
 		}
 		public Transform FindChild(string name) => Find(name);
-		public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t._parent) if (t == p) return true; return false; }
-		public int GetSiblingIndex() => _parent == null ? 0 : _parent.children.IndexOf(this);
-		public void SetSiblingIndex(int i) { if (_parent == null) return; _parent.children.Remove(this); _parent.children.Insert(System.Math.Clamp(i, 0, _parent.children.Count), this); }
-		public void SetAsFirstSibling() => SetSiblingIndex(0);
-		public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
 		public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
 
 		internal static Quaternion Inv(Quaternion q) => new Quaternion(-q.x, -q.y, -q.z, q.w);
 		static Vector3 Mul(Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
 		static float Div(float a, float b) => b == 0 ? 0 : a / b;
 		internal static Vector3 Div(Vector3 a, Vector3 b) => new Vector3(Div(a.x, b.x), Div(a.y, b.y), Div(a.z, b.z));
-		public Vector3 TransformPoint(Vector3 v) { var p = localPosition + localRotation * Mul(localScale, v); return _parent == null ? p : _parent.TransformPoint(p); }
-		public Vector3 InverseTransformPoint(Vector3 v) { var p = _parent == null ? v : _parent.InverseTransformPoint(v); return Div(Inv(localRotation) * (p - localPosition), localScale); }
-		public Vector3 TransformDirection(Vector3 v) => rotation * v;
-		public Vector3 InverseTransformDirection(Vector3 v) => Inv(rotation) * v;
+		internal Vector3 TransformPoint(Vector3 v) { var p = localPosition + localRotation * Mul(localScale, v); return _parent == null ? p : _parent.TransformPoint(p); }
+		internal Vector3 InverseTransformPoint(Vector3 v) { var p = _parent == null ? v : _parent.InverseTransformPoint(v); return Div(Inv(localRotation) * (p - localPosition), localScale); }
 		public Vector3 position
 		{
 			get => _parent == null ? localPosition : _parent.TransformPoint(localPosition);
@@ -54,14 +47,8 @@ namespace UnityEngine
 		}
 		public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
 		public Vector3 localEulerAngles { get => localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
-		public Vector3 lossyScale => _parent == null ? localScale : Mul(_parent.lossyScale, localScale);
+		internal Vector3 lossyScale => _parent == null ? localScale : Mul(_parent.lossyScale, localScale);
 		public Vector3 forward => rotation * Vector3.forward;
-		public Vector3 right => rotation * Vector3.right;
-		public Vector3 up => rotation * Vector3.up;
-		public void Translate(Vector3 v) => position = position + rotation * v;
-		public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z));
-		public void Rotate(Vector3 euler) => localRotation = localRotation * Quaternion.Euler(euler);
-		public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
 
 		internal virtual void CopyFrom(Transform s) { localPosition = s.localPosition; localRotation = s.localRotation; localScale = s.localScale; }
 	}

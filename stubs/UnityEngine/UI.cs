@@ -6,7 +6,6 @@ using UnityEngine.Events;
 namespace UnityEngine.Events
 {
 	public delegate void UnityAction();
-	public delegate void UnityAction<T0>(T0 arg0);
 
 	[Serializable]
 	public class UnityEvent
@@ -17,26 +16,14 @@ namespace UnityEngine.Events
 		public void RemoveAllListeners() => calls.Clear();
 		public void Invoke() { foreach (var c in calls.ToArray()) c(); }
 	}
-
-	[Serializable]
-	public class UnityEvent<T0>
-	{
-		List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
-		public void AddListener(UnityAction<T0> call) => calls.Add(call);
-		public void RemoveListener(UnityAction<T0> call) => calls.Remove(call);
-		public void RemoveAllListeners() => calls.Clear();
-		public void Invoke(T0 arg0) { foreach (var c in calls.ToArray()) c(arg0); }
-	}
 }
 
 namespace UnityEngine.UI
 {
 	public struct UIVertex
 	{
-		public Vector3 position, normal;
+		public Vector3 position;
 		public Color32 color;
-		public Vector2 uv0;
-		public static UIVertex simpleVert = new UIVertex { color = new Color32(255, 255, 255, 255) };
 	}
 
 	public class Graphic : MonoBehaviour
@@ -50,7 +37,6 @@ namespace UnityEngine.UI
 		public RectTransform rectTransform => (RectTransform)transform;
 		public List<UIVertex> vertices { get { if (_vertices == null) Rebuild(); return _vertices; } }
 		public virtual void SetVerticesDirty() => Rebuild();
-		public virtual void SetAllDirty() => Rebuild();
 		public void Rebuild() { var l = new List<UIVertex>(); OnFillVBO(l); _vertices = l; }
 		// Default geometry: one quad over the rect.
 		protected virtual void OnFillVBO(List<UIVertex> vbo)
@@ -66,14 +52,12 @@ namespace UnityEngine.UI
 	{
 		string _text = "";
 		public virtual string text { get => _text; set => _text = value ?? ""; }
-		public int fontSize = 14;
 	}
 
 	public class Image : Graphic
 	{
 		float _fill = 1;
-		public Sprite sprite, overrideSprite;
-		public bool preserveAspect;
+		public Sprite sprite;
 		public float fillAmount { get => _fill; set => _fill = Math.Clamp(value, 0f, 1f); }
 	}
 
@@ -83,23 +67,21 @@ namespace UnityEngine.UI
 		public Rect uvRect = new Rect(0, 0, 1, 1);
 	}
 
-	public class Mask : MonoBehaviour { public bool showMaskGraphic = true; }
-	public class Shadow : MonoBehaviour { public Color effectColor = new Color(0, 0, 0, 0.5f); public Vector2 effectDistance = new Vector2(1, -1); }
+	public class Mask : MonoBehaviour { }
+	public class Shadow : MonoBehaviour { public Color effectColor = new Color(0, 0, 0, 0.5f); }
 
 	public class Selectable : MonoBehaviour
 	{
 		public bool interactable = true;
 		public Graphic targetGraphic;
-		// Unity's rule: the own flag and every CanvasGroup above (until one that ignores its parents).
+		// Unity's rule: the own flag and every CanvasGroup above.
 		public bool IsInteractable()
 		{
 			if (!interactable) return false;
 			for (var t = transform; t != null; t = t.parent)
 			{
 				var g = t.GetComponent<CanvasGroup>();
-				if (g == null || !g.enabled) continue;
-				if (!g.interactable) return false;
-				if (g.ignoreParentGroups) break;
+				if (g != null && g.enabled && !g.interactable) return false;
 			}
 			return true;
 		}
@@ -114,13 +96,12 @@ namespace UnityEngine.UI
 	public class ScrollRect : MonoBehaviour
 	{
 		public RectTransform content;
-		public bool horizontal = true, vertical = true;
 	}
 
-	public class GridLayoutGroup : MonoBehaviour { public Vector2 cellSize = new Vector2(100, 100), spacing; }
+	public class GridLayoutGroup : MonoBehaviour { public Vector2 cellSize = new Vector2(100, 100); }
 }
 
 namespace UnityEngine
 {
-	public class CanvasGroup : Behaviour { public float alpha = 1; public bool interactable = true, blocksRaycasts = true, ignoreParentGroups; }
+	public class CanvasGroup : Behaviour { public float alpha = 1; public bool interactable = true, blocksRaycasts = true; }
 }

@@ -8,7 +8,7 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-	public class WWW : IDisposable
+	public class WWW
 	{
 		static readonly HttpClient http = new HttpClient(new HttpClientHandler { UseProxy = false }) { Timeout = TimeSpan.FromSeconds(20) };
 		internal static Dictionary<string, string> map;
@@ -20,13 +20,11 @@ namespace UnityEngine
 		readonly Task task;
 		string _error;
 		byte[] _bytes;
-		public string url { get; }
 
 		public WWW(string url) : this(url, (HttpContent)null) { }
 		public WWW(string url, WWWForm form) : this(url, new FormUrlEncodedContent(form.fields)) { }
 		WWW(string url, HttpContent body)
 		{
-			this.url = url;
 			string target = null;
 			if (Uri.TryCreate(url, UriKind.Absolute, out var u) && (u.Scheme == "http" || u.Scheme == "https"))
 				target = MappedHosts.TryGetValue(u.Host, out var to) ? "http://" + to + u.PathAndQuery : u.IsLoopback ? url : null;
@@ -46,13 +44,10 @@ namespace UnityEngine
 
 		// A request completes within the frame that first asks about it, so runs repeat.
 		public bool isDone { get { task.Wait(); return true; } }
-		public float progress => isDone ? 1 : 0;
 		public string error { get { task.Wait(); return _error; } }
 		public byte[] bytes { get { task.Wait(); return _bytes ?? new byte[0]; } }
 		public string text => Encoding.UTF8.GetString(bytes);
 		public Texture2D texture => error == null && bytes.Length > 0 ? new Texture2D(8, 8) : null;
-		public void Dispose() { }
-		public static string EscapeURL(string s) => Uri.EscapeDataString(s ?? "");
 	}
 
 	public class WWWForm
@@ -60,6 +55,5 @@ namespace UnityEngine
 		internal readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
 		public void AddField(string fieldName, string value) => fields.Add(new KeyValuePair<string, string>(fieldName, value ?? ""));
 		public void AddField(string fieldName, int i) => fields.Add(new KeyValuePair<string, string>(fieldName, i.ToString(System.Globalization.CultureInfo.InvariantCulture)));
-		public byte[] data => Encoding.UTF8.GetBytes(string.Join("&", fields.Select(f => Uri.EscapeDataString(f.Key) + "=" + Uri.EscapeDataString(f.Value))));
 	}
 }

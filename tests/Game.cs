@@ -1,0 +1,64 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// Starts the game as the example does and types its commands; returns what it printed.
+public static class Game
+{
+	static bool registered;
+
+	// A new player unless the folder of an earlier start is given; returns the player's folder.
+	public static string Start(string prefs = null)
+	{
+		prefs = prefs ?? Directory.CreateTempSubdirectory("prefs").FullName;
+		Environment.SetEnvironmentVariable("UNITY_PREFS_DIR", prefs);
+		if (!registered) Program.RegisterScenes();
+		registered = true;
+		Capture(() => EngineHost.Boot("mainmenu"));
+		return prefs;
+	}
+
+	public static string Run(params string[] commands)
+	{
+		return Capture(() => { foreach (var c in commands) Program.Execute(c); });
+	}
+
+	static string Capture(Action action)
+	{
+		var old = Console.Out;
+		var w = new StringWriter();
+		int errors = EngineHost.ExceptionCount;
+		Console.SetOut(w);
+		try { action(); }
+		finally { Console.SetOut(old); }
+		Assert.True(errors == EngineHost.ExceptionCount, w.ToString());
+		return w.ToString();
+	}
+
+	// Rides on a tenth of a second at a time until the condition holds, at most the given seconds.
+	public static string Until(Func<bool> condition, float seconds = 60)
+	{
+		var printed = new System.Text.StringBuilder();
+		for (float t = 0; t < seconds && !condition(); t += 0.1f) printed.Append(Run("wait 0.1"));
+		Assert.True(condition(), printed.ToString());
+		return printed.ToString();
+	}
+
+	// Plays the race set-up from the menu: play now, next, a level, a mode.
+	public static string Race(string mode, string level = "village")
+	{
+		return Run("call DailyBonusController.buttonCloseClicked", "wait 1", "call MenuController.buttonPlaynowClicked false", "wait 1",
+			"call GarageController.buttonNextClicked", "call LevelMenuController.buttonLevelClicked " + level,
+			"call ModeSelectController." + mode, "wait 1");
+	}
+
+	// The race set-up, then the controls tutorial closed and the countdown over: the race runs.
+	public static string Ride(string mode, string level = "village")
+	{
+		string printed = Race(mode, level) + Run("call TutorialController.buttonCloseClicked");
+		return printed + Until(() => GameController.gameStatus == GameStatus.INGAME, 3);
+	}
+}

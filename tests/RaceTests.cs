@@ -1,0 +1,79 @@
+using UnityEngine;
+using Xunit;
+
+public class RaceTests
+{
+	static float speed { get { return GameController.carController.currentSpeed; } }
+
+	[Fact]
+	public void TheRaceCountsDownThenTheGasDrivesAndClosePassesScore()
+	{
+		Game.Start();
+		Game.Race("buttonOneWayClicked");
+		Assert.Contains("TutorialController/container/close [button]", Game.Run("show"));
+		Assert.Contains("countdown: 3", Game.Run("call TutorialController.buttonCloseClicked", "wait 0.1", "show"));
+		Assert.Equal(GameStatus.STARTING, GameController.gameStatus);
+		Assert.False(DataController.instance.shouldDisplayTutorialForControls);
+		Game.Until(() => GameController.gameStatus == GameStatus.INGAME, 3);
+
+		Game.Run("call InputController.gasDown", "wait 4");
+		Assert.True(speed > 100, "speed " + speed);
+		Assert.Contains("speed: " + Mathf.CeilToInt(speed), Game.Run("wait 0.2", "show"));
+		Assert.True(GameController.carController.getDistance() > 0.05f);
+
+		Game.Until(() => GameController.selfScore > 0);
+		Assert.Contains(": +100", Game.Run("show"));
+		Assert.Equal(100, GameController.selfScore);
+		Assert.Equal(2, GameController.selfScoreMultiplier);
+		Assert.Contains("MultiplierText: x2", Game.Run("wait 0.2", "show"));
+		Game.Until(() => GameController.selfScore > 100, 4);
+		Assert.Contains(": +200", Game.Run("show"));
+		Assert.Equal(300, GameController.selfScore);
+	}
+
+	[Fact]
+	public void NitroSpeedsUpAndRunsOutAndTheBrakeSlowsDown()
+	{
+		Game.Start();
+		Game.Ride("buttonOneWayClicked");
+		Game.Run("call InputController.gasDown", "wait 6");
+		float top = speed;
+		Game.Run("call InputController.nitroDown", "wait 1");
+		Assert.True(GameController.isNitroActive);
+		Assert.True(speed > top + 10, speed + " after " + top);
+		Game.Until(() => !GameController.isNitroActive, 10);
+		Game.Run("call InputController.nitroUp", "wait 4");
+		Assert.True(speed <= top + 1, speed + " after " + top);
+
+		Game.Run("call InputController.brakeDown", "wait 1");
+		Assert.True(speed < top - 30, speed + " after " + top);
+		Assert.True(GameController.isBrakeUsed);
+	}
+
+	[Fact]
+	public void AHitOffersToContinueWithATicketThenTheGameOverPaysItsTotal()
+	{
+		Game.Start();
+		DataController.instance.tickets = 1;
+		Game.Ride("buttonOneWayClicked");
+		Game.Run("call InputController.gasDown", "wait 3", "tilt 0.4", "wait 0.5", "tilt 0");
+		string shown = Game.Until(() => ExtraLifeUIController.isOpen) + Game.Run("show");
+		Assert.Equal(CarStatus.CRASHED, GameController.carController.carStatus);
+		Assert.Contains("[button]: Use Ticket", shown);
+
+		Game.Run("call ExtraLifeUIController.buttonTicketClicked", "wait 0.5");
+		Assert.False(ExtraLifeUIController.isOpen);
+		Assert.Equal(0, DataController.instance.tickets);
+		Assert.Equal(CarStatus.NORMAL, GameController.carController.carStatus);
+
+		int coins = DataController.instance.coins;
+		Game.Run("wait 2.5");
+		Game.Until(() => GameController.carController.carStatus == CarStatus.CRASHED);
+		Assert.False(ExtraLifeUIController.isOpen);
+		shown = Game.Until(() => GameOverController.isOpen, 2) + Game.Run("wait 2", "show");
+		Assert.Equal(coins + GameController.getFinalTotalCoins(), DataController.instance.coins);
+		Assert.Contains("scoreRow/points: " + GameController.getFinalScore().ToString("N0"), shown);
+		Assert.Contains("distanceRow/points: " + GameController.getFinalDistance().ToString("0.0") + " KM", shown);
+		Assert.False(GameOverController.instance.wrongLaneRowGO.activeSelf);
+	}
+}
