@@ -1,5 +1,10 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
 using UnityEngine;
 using Xunit;
 
@@ -9,12 +14,36 @@ using Xunit;
 public static class Game
 {
 	static bool registered;
+	static readonly List<(FieldInfo field, object value)> statics = new List<(FieldInfo, object)>();
+
+	// Each start is a new process for the game: its static fields (and the stand-ins') go back to their first values.
+	static Game()
+	{
+		foreach (Type t in new[] { typeof(MenuController), typeof(GarnodorManager) }.SelectMany(t => t.Assembly.GetTypes()))
+		{
+			if (t.IsGenericTypeDefinition) continue;
+			RuntimeHelpers.RunClassConstructor(t.TypeHandle);
+			foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				if (!f.IsLiteral && !(f.IsInitOnly && !(f.GetValue(null) is ICollection c && c.Count == 0))) statics.Add((f, f.GetValue(null)));
+		}
+	}
+
+	static void Restore()
+	{
+		foreach (var (f, value) in statics)
+		{
+			if (!f.IsInitOnly) f.SetValue(null, value);
+			else if (f.GetValue(null) is IList list) list.Clear();
+			else if (f.GetValue(null) is IDictionary map) map.Clear();
+		}
+	}
 
 	// A new player unless the folder of an earlier start is given; returns the player's folder.
 	public static string Start(string prefs = null)
 	{
 		prefs = prefs ?? Directory.CreateTempSubdirectory("prefs").FullName;
 		Environment.SetEnvironmentVariable("UNITY_PREFS_DIR", prefs);
+		Restore();
 		if (!registered) Program.RegisterScenes();
 		registered = true;
 		Capture(() => EngineHost.Boot("mainmenu"));

@@ -82,7 +82,6 @@ public class MenuTests
 	public void HighScoresSignInFirstThenShowTheLeaderboards()
 	{
 		Game.Start();
-		typeof(GarnodorTools.PGS).GetProperty("IsSignedIn").SetValue(null, false);
 		string printed = Game.Run("wait 1", "call MenuController.buttonHighScoresClicked");
 		Assert.True(printed.IndexOf("signed in") < printed.IndexOf("leaderboards:"), printed);
 		Assert.Contains("achievements:", Game.Run("call MenuController.buttonAchievementsClicked"));

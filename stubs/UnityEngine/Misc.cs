@@ -15,7 +15,8 @@ namespace UnityEngine
 		public static float timeScale { get; set; } = 1;
 		public static float fixedDeltaTime { get; set; } = 0.02f;
 		public static int frameCount { get; private set; }
-		internal static void Reset() { timeD = 0; deltaTime = unscaledDeltaTime = 0; timeScale = 1; fixedDeltaTime = 0.02f; frameCount = 0; }
+		// The clock goes on across boots, so a static timestamp kept from an earlier boot in the same process never lies ahead.
+		internal static void Reset() { deltaTime = unscaledDeltaTime = 0; timeScale = 1; fixedDeltaTime = 0.02f; }
 		internal static void Advance()
 		{
 			frameCount++;

@@ -1,0 +1,84 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class MissionTests
+{
+	static string OpenMissions()
+	{
+		return Game.Run("wait 1", "click CLOSE", "wait 1", "click MISSIONS", "wait 1", "click NEXT", "wait 1", "show");
+	}
+
+	static string Prefs(int missionId)
+	{
+		string prefs = Game.Start();
+		DataController.instance.currentMissionId = missionId;
+		return prefs;
+	}
+
+	[Fact]
+	public void TheListShowsAHundredMissionsAndPlaysTheCurrentOne()
+	{
+		Game.Start(Prefs(5));
+		string shown = OpenMissions();
+		Assert.Equal(100, MissionsUIController.instance.scrollContent.transform.childCount);
+		Assert.Single(shown.Split('\n').Where(l => l.Contains("buttonPlay [button]")));
+		Assert.Contains("title: Score 5000 in 1 min without nitro", shown);
+		Assert.Equal(4, MissionsController.instance.GetUncollectedRewardsCount());
+
+		Game.Run("click PLAY", "wait 1");
+		Assert.Equal(GameType.MISSIONS, ApplicationController.gameType);
+		Assert.Equal(LaneType.TWOLANES, ApplicationController.laneType);
+		Assert.NotNull(Object.FindObjectOfType<GameController>());
+	}
+
+	[Fact]
+	public void MissionsFromTheListLandOnAllFourLevels()
+	{
+		Game.Start();
+		OpenMissions();
+		var levels = new HashSet<string>();
+		for (int i = 0; i < 60; i++)
+		{
+			MissionsUIController.instance.buttonMissionsPlayClicked(new GameObject("row"), 1);
+			levels.Add(ApplicationController.selectedLevel);
+		}
+		Assert.Equal(new[] { "city", "desert", "village", "winter" }, levels.OrderBy(l => l));
+	}
+
+	[Fact]
+	public void MissionOneCompletesPastOneKilometreAndTheNextOneStarts()
+	{
+		Game.Start();
+		OpenMissions();
+		Game.Run("click PLAY", "wait 1", "call TutorialController.buttonCloseClicked");
+		Assert.Contains("missionBar/title: Ride 1 km", Game.Run("show"));
+		Game.Until(() => GameController.gameStatus == GameStatus.INGAME, 3);
+		int coins = DataController.instance.coins;
+		Game.Run("call InputController.gasDown");
+		Game.Until(() => DataController.instance.currentMissionId == 2);
+		string shown = Game.Run("wait 2", "show");
+		Assert.Equal(coins + 100, DataController.instance.coins);
+		Assert.Contains("missionStatus: 1. Mission Completed", shown);
+		Assert.Contains("totalCoins: +100", shown);
+
+		Game.Run("click nextMissionBar/buttonPlay", "wait 1");
+		Assert.Equal(2, MissionsController.instance.GetCurrentMission().id);
+		Assert.Equal(GameStatus.STARTING, GameController.gameStatus);
+		Assert.Contains("missionBar/title: Make 4 near passes at high speed", Game.Run("wait 0.5", "show"));
+	}
+
+	[Fact]
+	public void NitroFailsAMissionThatForbidsIt()
+	{
+		Game.Start(Prefs(6));
+		OpenMissions();
+		Game.Run("click PLAY", "wait 1", "call TutorialController.buttonCloseClicked");
+		Game.Until(() => GameController.gameStatus == GameStatus.INGAME, 3);
+		Game.Run("call InputController.gasDown", "wait 2", "call InputController.nitroDown", "wait 0.5");
+		Assert.True(GameOverController.isOpen);
+		Assert.Contains("missionStatus: Mission Failed", Game.Run("show"));
+		Assert.Equal(6, DataController.instance.currentMissionId);
+	}
+}
