@@ -23,7 +23,7 @@ public class MissionTests
 		Game.Start(Prefs(5));
 		string shown = OpenMissions();
 		Assert.Equal(100, MissionsUIController.instance.scrollContent.transform.childCount);
-		Assert.Single(shown.Split('\n').Where(l => l.Contains("buttonPlay [button]")));
+		Assert.Single(shown.Split("\n"), l => l.Contains("buttonPlay [button]"));
 		Assert.Contains("title: Score 5000 in 1 min without nitro", shown);
 		Assert.Equal(4, MissionsController.instance.GetUncollectedRewardsCount());
 
