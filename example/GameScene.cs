@@ -89,6 +89,9 @@ public static class GameScene
 			int q = i;
 			Btn(c, "quality" + qualities[i], qualities[i] + " Quality", () => settings.buttonQualityClicked(q));
 		}
+		settings.controlLabel = Label(c, "control", "");
+		Btn(c, "tilt", "Tilt", () => settings.buttonControlClicked(ControlMode.TILT));
+		Btn(c, "touch", "Touch", () => settings.buttonControlClicked(ControlMode.TOUCH));
 		Btn(c, "close", "Close", settings.buttonCloseClicked);
 
 		MultiplayerUIController mp = New("MultiplayerUIController", null).AddComponent<MultiplayerUIController>();

@@ -189,6 +189,9 @@ public static class MainMenuScene
 		Btn(box, "LOW", () => settings.buttonQualityClicked(0));
 		Btn(box, "MEDIUM", () => settings.buttonQualityClicked(1));
 		Btn(box, "HIGH", () => settings.buttonQualityClicked(2));
+		settings.controlLabel = Add<Text>("control", box);
+		Btn(box, "TILT", () => settings.buttonControlClicked(ControlMode.TILT));
+		Btn(box, "TOUCH", () => settings.buttonControlClicked(ControlMode.TOUCH));
 		Btn(box, "CLOSE", settings.buttonCloseClicked);
 	}
 

@@ -32,10 +32,15 @@ public class InputController : MonoBehaviour
 		get { return DataController.instance.controlMode; }
 	}
 
-	// Tilt steering: the phone's sideways tilt, -1 (left) to 1 (right).
+	static float touchSteer;
+
+	// Steering, -1 (left) to 1 (right): the phone's sideways tilt, or the touched side of the screen.
 	public static float steer {
-		get { return Mathf.Clamp (Input.acceleration.x, -1f, 1f); }
+		get { return Mathf.Clamp (DataController.instance.controlMode == ControlMode.TILT ? Input.acceleration.x : touchSteer, -1f, 1f); }
 	}
+
+	// The touch areas: -1 while the left side is held, 1 the right side, 0 on release.
+	public void steerTouch (float direction) { touchSteer = direction; }
 
 	static void raise (InputHandler handler)
 	{

@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// The settings screen, in the menu and in the race: the graphics quality, kept.
+/// The settings screen, in the menu and in the race: the graphics quality and the steering, kept.
 /// </summary>
 public class SettingsController : MonoBehaviour
 {
@@ -21,6 +21,7 @@ public class SettingsController : MonoBehaviour
 
 	public GameObject container;
 	public Text qualityLabel;
+	public Text controlLabel;
 
 	private static readonly string[] qualityNames = { "Low", "Medium", "High" };
 
@@ -39,6 +40,7 @@ public class SettingsController : MonoBehaviour
 	private void updateLabels()
 	{
 		qualityLabel.text = qualityNames[Mathf.Clamp(DataController.instance.qualityLevel, 0, 2)];
+		controlLabel.text = DataController.instance.controlMode.ToString();
 	}
 
 	// 0 low, 1 medium, 2 high
@@ -46,6 +48,13 @@ public class SettingsController : MonoBehaviour
 	{
 		MenuSoundController.instance.playFromPool(AudioType.UI_CLICK);
 		DataController.instance.qualityLevel = Mathf.Clamp(level, 0, 2);
+		updateLabels();
+	}
+
+	public void buttonControlClicked(ControlMode mode)
+	{
+		MenuSoundController.instance.playFromPool(AudioType.UI_CLICK);
+		DataController.instance.controlMode = mode;
 		updateLabels();
 	}
 

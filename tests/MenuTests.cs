@@ -105,8 +105,9 @@ public class MenuTests
 		Game.Start();
 		Game.Run("wait 1", "click CLOSE", "wait 1");
 		Assert.Contains("quality: Medium", Game.Run("click SETTINGS", "show"));
-		Game.Run("click LOW", "key Escape");
+		Game.Run("click LOW", "click TOUCH", "key Escape");
 		Assert.Equal(0, DataController.instance.qualityLevel);
+		Assert.Equal(ControlMode.TOUCH, DataController.instance.controlMode);
 		Assert.False(SettingsController.isOpen);
 		Game.Run("click FREE BIKE");
 		Assert.True(InviteController.isOpen);

@@ -76,4 +76,20 @@ public class RaceTests
 		Assert.Contains("distanceRow/points: " + GameController.getFinalDistance().ToString("0.0") + " KM", shown);
 		Assert.False(GameOverController.instance.wrongLaneRowGO.activeSelf);
 	}
+
+	[Fact]
+	public void WithTouchSteeringThereIsNoTiltTutorialAndTheTouchedSideSteers()
+	{
+		string prefs = Game.Start();
+		DataController.instance.controlMode = ControlMode.TOUCH;
+		Game.Start(prefs);
+		Game.Race("buttonOneWayClicked");
+		Assert.False(TutorialController.isOpen);
+		Assert.True(DataController.instance.shouldDisplayTutorialForControls);
+		Game.Until(() => GameController.gameStatus == GameStatus.INGAME, 3);
+		Game.Run("call InputController.gasDown", "wait 1", "tilt 1", "wait 0.3");
+		Assert.Equal(0, GameController.carController.transform.position.x);
+		Game.Run("tilt 0", "call InputController.steerTouch 1", "wait 0.3", "call InputController.steerTouch 0");
+		Assert.True(GameController.carController.transform.position.x > 0);
+	}
 }
