@@ -32,7 +32,6 @@ public static class GameScene
 		Transform c = Container(life, out life.container);
 		Label(c, "title", "CONTINUE?");
 		life.ticketsLabel = Label(c, "tickets", "0");
-		life.countdownLabel = Label(c, "countdown", "5");
 		life.ticketButtonGO = Btn(c, "ticket", "Use Ticket", life.buttonTicketClicked).gameObject;
 		life.watchButtonGO = Btn(c, "watch", "Watch Ad", life.buttonWatchClicked).gameObject;
 		Btn(c, "no", "No Thanks", life.buttonNoClicked);
@@ -118,7 +117,6 @@ public static class GameScene
 		Transform c = New("container", hud.transform).transform;
 		hud.container = c.gameObject;
 		hud.speedAmountLabel = Label(c, "speed", "0");
-		Label(c, "speedUnit", "KM/H");
 		hud.distanceBGSprite = Img(c, "distanceBG");
 		hud.distanceAmountLabel = Label(c, "distance", "0.00");
 		hud.distanceUnitLabel = Label(c, "distanceUnit", "KM");
@@ -134,8 +132,6 @@ public static class GameScene
 		hud.scoreRight = Score(c, "scoreRight");
 		hud.timerLabel = Label(c, "countdown", "");
 		hud.timerLabel.enabled = false;
-		hud.gasPedalSprite = Img(c, "gasPedal");
-		hud.brakePedalSprite = Img(c, "brakePedal");
 		Btn(c, "pause", "Pause", input.pauseClicked);
 
 		hud.notificationForHighSpeedText = Label(c, "highSpeedNotification", "");

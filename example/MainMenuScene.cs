@@ -22,7 +22,6 @@ public static class MainMenuScene
 		Transform play = menu.containerGO.transform;
 		Btn(play, "PLAY NOW", () => menu.buttonPlaynowClicked(false));
 		Under(Btn(play, "MULTIPLAYER", () => menu.buttonPlaynowClicked(true)).transform, menu.freeCoinsForMultiplayerGO);
-		Btn(play, "STORE", () => StoreController.instance.display());
 		Btn(play, "SETTINGS", menu.buttonSettingsClicked);
 		Under(Btn(play, "BONUS GAME", menu.buttonBonusGameClicked).transform, menu.freeTicketGO);
 		Btn(play, "HIGH SCORES", menu.buttonHighScoresClicked);
@@ -52,8 +51,7 @@ public static class MainMenuScene
 		Add<Text>("label", menu.logoGO.transform).text = Constants.appName;
 
 		BuildGarage();
-		GarageCameraController cameras = new GameObject("GarageCameraController").AddComponent<GarageCameraController>();
-		cameras.garageCamera = menu.menuCamera;
+		menu.menuCamera.gameObject.AddComponent<GarageCameraController>();
 
 		SharedMenusController shared = new GameObject("SharedMenusController").AddComponent<SharedMenusController>();
 		EngineHost.Fill(shared);
@@ -86,12 +84,15 @@ public static class MainMenuScene
 		Btn(box, "BUY COINS", store.tabPaidClicked);
 		Btn(box, "CLOSE", () => store.hide(true));
 		store.freeTab = Go("freeTab", box);
-		store.freeOffersContainer = Go("offers", store.freeTab.transform);
 		store.paidTab = Go("paidTab", box, false);
-		store.packsContainer = Go("packs", store.paidTab.transform);
+		Btn(store.paidTab.transform, "COIN PACK", StoreController.buttonBuyClicked);
 
 		PromotionController promotion = Panel<PromotionController>();
-		Btn(promotion.container.transform, "CLOSE", promotion.buttonCloseClicked);
+		box = promotion.container.transform;
+		promotion.titleLabel = Add<Text>("title", box);
+		promotion.textLabel = Add<Text>("text", box);
+		Btn(box, "OPEN", promotion.buttonOpenClicked);
+		Btn(box, "CLOSE", promotion.buttonCloseClicked);
 
 		HighlightController highlight = Panel<HighlightController>();
 		box = highlight.container.transform;
@@ -147,13 +148,13 @@ public static class MainMenuScene
 		box = starter.container.transform;
 		starter.coinsLabel = Add<Text>("coins", box);
 		starter.timeLeftLabel = Add<Text>("timeLeft", box);
-		Btn(box, "BUY", starter.buttonBuyClicked);
+		Btn(box, "BUY", StoreController.buttonBuyClicked);
 		Btn(box, "CLOSE", starter.buttonCloseClicked);
 
 		TicketStoreController tickets = Panel<TicketStoreController>();
 		box = tickets.container.transform;
 		tickets.ticketsLabel = Add<Text>("tickets", box);
-		Btn(box, "BUY TICKETS", tickets.buttonBuyClicked);
+		Btn(box, "BUY TICKETS", StoreController.buttonBuyClicked);
 		Btn(box, "CLOSE", tickets.buttonCloseClicked);
 
 		MiniGameController mini = Panel<MiniGameController>();
@@ -166,7 +167,6 @@ public static class MainMenuScene
 
 		ShareController share = Panel<ShareController>();
 		box = share.container.transform;
-		share.picture = Add<RawImage>("picture", box);
 		share.titleLabel = Add<Text>("title", box);
 		Btn(box, "SHARE", share.buttonShareClicked);
 		Btn(box, "CLOSE", share.buttonPictureCloseClicked);

@@ -4,22 +4,17 @@ public class AIController : MonoBehaviour
 {
 	public Transform aiTransform;
 	public float speed;
-	public float direction = 1;
 	public bool isCrashed;
-	public bool isColliderEnabled = true;
+	public bool isColliderEnabled;
 	public int multiplayerIndex = -1;
-	public float halfWidth = 0.9f;
-	public float halfLength = 2.2f;
+	public float halfWidth;
+	public float halfLength;
 	public MeshRenderer stopLights;
 
+	// 1 with the player, -1 oncoming
+	private float direction;
 	private bool isPassed;
-	private float lastDz = float.NaN;
-
-	void Awake ()
-	{
-		aiTransform = transform;
-		switchStops (false);
-	}
+	private float lastDz;
 
 	public void init (Vector3 position, float speed, float direction)
 	{
@@ -36,8 +31,7 @@ public class AIController : MonoBehaviour
 
 	public void switchStops (bool isOn)
 	{
-		if (stopLights != null)
-			stopLights.enabled = isOn;
+		stopLights.enabled = isOn;
 	}
 
 	void Update ()
@@ -48,8 +42,6 @@ public class AIController : MonoBehaviour
 		aiTransform.position += Vector3.forward * (speed / 3.6f * direction * dt);
 
 		CarController car = GameController.carController;
-		if (car == null)
-			return;
 		Vector3 carPos = car.transform.position;
 		float dx = carPos.x - aiTransform.position.x;
 		float dz = carPos.z - aiTransform.position.z;
@@ -60,10 +52,11 @@ public class AIController : MonoBehaviour
 		float hw = car.halfWidth + halfWidth;
 		float hl = car.halfLength + halfLength;
 		// Crossed this car's z during the frame (from behind, or meeting an oncoming one).
-		bool crossed = prevDz < 0 && dz >= 0 && dz - prevDz < 30;
+		bool crossed = prevDz < 0 && dz >= 0;
 
 		if (isColliderEnabled && !car.isInvulnerable && Mathf.Abs (dx) < hw && (Mathf.Abs (dz) < hl || crossed)) {
-			hit (car, dx, prevDz);
+			// Outside this car's length on the last frame: the bike ran into it end-on.
+			hit (car, dx, float.IsNaN (prevDz) || Mathf.Abs (prevDz) >= hl);
 		}
 		else if (crossed && !isPassed && Mathf.Abs (dx) < hw + 1.2f && Mathf.Abs (dx) >= hw && car.currentSpeed >= 100) {
 			isPassed = true;
@@ -72,16 +65,14 @@ public class AIController : MonoBehaviour
 		}
 	}
 
-	void hit (CarController car, float dx, float prevDz)
+	void hit (CarController car, float dx, bool endOn)
 	{
 		isCrashed = true;
 		isColliderEnabled = false;
 		switchStops (true);
-		float hl = car.halfLength + halfLength;
 		CollisionType type;
 		Vector3 point = car.transform.position;
-		// Outside this car's length on the last frame: the bike ran into it end-on.
-		if (float.IsNaN (prevDz) || Mathf.Abs (prevDz) >= hl) {
+		if (endOn) {
 			type = CollisionType.BACK;
 			point += car.halfLength * Vector3.forward;
 		}

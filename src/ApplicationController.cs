@@ -11,6 +11,14 @@ public class StarterPack
 }
 
 [Serializable]
+public class Promotion
+{
+	public string title;
+	public string text;
+	public string url;
+}
+
+[Serializable]
 public class FreeOfferData
 {
 	public FreeOfferType type;
@@ -33,6 +41,7 @@ public class SyncedData
 	public int emailBatchInterval = 86400;
 	public bool newVersion = false;
 	public StarterPack starterPack = new StarterPack();
+	public Promotion promotion;
 	public List<FreeOfferData> offers = new List<FreeOfferData>();
 	public List<RoomType> rooms = new List<RoomType>();
 }

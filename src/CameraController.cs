@@ -3,10 +3,11 @@ using UnityEngine;
 public class CameraController : MonoBehaviour
 {
 	public CameraSettings currentCameraSettings = new CameraSettings ();
-	public Vector3 chaseOffset = new Vector3 (0, 2.2f, -5f);
-	public Vector3 hoodOffset = new Vector3 (0, 1.3f, 0.2f);
-	public Vector3 backOffset = new Vector3 (0, 3f, -9f);
-	public Vector3 flagOffset = new Vector3 (4f, 1.5f, 6f);
+
+	private static readonly Vector3 chaseOffset = new Vector3 (0, 2.2f, -5f);
+	private static readonly Vector3 hoodOffset = new Vector3 (0, 1.3f, 0.2f);
+	private static readonly Vector3 backOffset = new Vector3 (0, 3f, -9f);
+	private static readonly Vector3 flagOffset = new Vector3 (4f, 1.5f, 6f);
 
 	private float flagAnimationStart = -1;
 
@@ -52,4 +53,10 @@ public class CameraController : MonoBehaviour
 		transform.position = target + offset;
 		transform.rotation = Quaternion.Euler (10, yaw, 0);
 	}
+}
+
+[System.Serializable]
+public class CameraSettings
+{
+	public CameraMode mode;
 }

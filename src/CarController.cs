@@ -6,22 +6,20 @@ public class CarController : MonoBehaviour
 	public string model;
 	public CarData carData { get; private set; }
 	public CarData cachedCarData { get; private set; }
-	public CarStatus carStatus = CarStatus.NORMAL;
+	public CarStatus carStatus;
 	public float currentSpeed;
 	public float currentRPM;
-	public int currentGear = 1;
+	public int currentGear;
 	public float currentStrafeSpeed;
 	public bool hasExtraLife;
 	public float maxGasDuration;
-	public float halfWidth = 0.4f;
-	public float halfLength = 1.1f;
-	public bool isOpponent;
 	public MeshRenderer bodyRenderer;
 	public MeshRenderer decalRenderer;
 	public MeshRenderer tireRenderer;
 	public ParticleSystem exhaust;
 	public GameFlareController stopFlares;
 
+	private bool isOpponent;
 	private bool flaresPrepared;
 	private float gasDuration;
 	private float invulnerableUntil;
@@ -29,6 +27,8 @@ public class CarController : MonoBehaviour
 	private int sampleIndex;
 
 	public bool isInvulnerable { get { return Time.time < invulnerableUntil; } }
+	public float halfWidth { get { return carData.size.x / 2; } }
+	public float halfLength { get { return carData.size.y / 2; } }
 
 	public static CarController InstantiatePlayer (string model)
 	{
@@ -57,39 +57,23 @@ public class CarController : MonoBehaviour
 		return go.GetComponent<CarController> ();
 	}
 
-	static T pick<T> (T[] items, int index) where T : class
-	{
-		return items != null && index >= 0 && index < items.Length ? items [index] : null;
-	}
-
 	void applyLooks (int colorID, int decalID, int tireID)
 	{
-		CarColor color = pick (carData.availableColors, colorID);
-		CarDecal decal = pick (carData.availableDecals, decalID);
-		CarTire tire = pick (carData.availableTires, tireID);
-		if (color != null) setColor (color);
-		if (decal != null) setDecal (decal);
-		if (tire != null) setTires (tire);
+		setColor (carData.availableColors [colorID]);
+		setDecal (carData.availableDecals [decalID]);
+		setTires (carData.availableTires [tireID]);
 	}
 
 	void Awake ()
 	{
 		carData = ApplicationController.getCarWithModel (model);
-		if (carData != null && carData.size.x > 0) {
-			halfWidth = carData.size.x / 2;
-			halfLength = carData.size.y / 2;
-		}
 		// Driving starts when GameController.carReady enables the car.
 		enabled = false;
 	}
 
 	public void resetCar ()
 	{
-		cachedCarData = new CarData {
-			model = carData.model, maxSpeed = carData.maxSpeed, braking = carData.braking,
-			handling = carData.handling, acceleration = carData.acceleration, nitro = carData.nitro,
-			hasExtraLife = carData.hasExtraLife, maxEngineGear = carData.maxEngineGear, size = carData.size
-		};
+		cachedCarData = carData;
 		CancelInvoke ();
 		carStatus = CarStatus.NORMAL;
 		currentSpeed = 0;
@@ -138,12 +122,12 @@ public class CarController : MonoBehaviour
 
 	public void turnExhaustOn ()
 	{
-		if (exhaust != null) exhaust.Play ();
+		exhaust.Play ();
 	}
 
 	public void turnExhaustOff ()
 	{
-		if (exhaust != null) exhaust.Stop ();
+		exhaust.Stop ();
 	}
 
 	public void turnStopsOn ()
@@ -153,8 +137,6 @@ public class CarController : MonoBehaviour
 
 	void switchStops (bool isOn)
 	{
-		if (stopFlares == null)
-			return;
 		if (!flaresPrepared) {
 			flaresPrepared = true;
 			stopFlares.prepare ();
@@ -164,17 +146,17 @@ public class CarController : MonoBehaviour
 
 	public void setColor (CarColor color)
 	{
-		if (bodyRenderer != null) bodyRenderer.material.color = color.color;
+		bodyRenderer.material.color = color.color;
 	}
 
 	public void setDecal (CarDecal decal)
 	{
-		if (decalRenderer != null) decalRenderer.material.mainTexture = Resources.Load ("Decals/" + decal.folder + "/diffuse") as Texture2D;
+		decalRenderer.material.mainTexture = Resources.Load ("Decals/" + decal.folder + "/diffuse") as Texture2D;
 	}
 
 	public void setTires (CarTire tire)
 	{
-		if (tireRenderer != null) tireRenderer.material.color = tire.color;
+		tireRenderer.material.color = tire.color;
 	}
 
 	void Update ()
@@ -214,7 +196,7 @@ public class CarController : MonoBehaviour
 		pos.z += currentSpeed / 3.6f * dt;
 		transform.position = pos;
 
-		int gears = Mathf.Max (1, cachedCarData.maxEngineGear);
+		int gears = cachedCarData.maxEngineGear;
 		float gearSpan = cachedCarData.upgradedMaxSpeed / gears;
 		currentGear = Mathf.Clamp ((int)(currentSpeed / gearSpan) + 1, 1, gears);
 		currentRPM = 1000 + 7000 * Mathf.Clamp01 ((currentSpeed - (currentGear - 1) * gearSpan) / gearSpan);
@@ -239,14 +221,11 @@ public class CarController : MonoBehaviour
 	// The opponent rides a saved race: samples of (time, x, z, speed), interpolated at the race clock.
 	void replayOpponent ()
 	{
-		if (MultiplayerConnection.GameData == null || MultiplayerConnection.GameData.MultiplayerData == null)
-			return;
 		List<float> data = MultiplayerConnection.GameData.MultiplayerData.CarData;
-		if (data == null || data.Count < 4)
+		if (data.Count < 4)
 			return;
 		float t = GameController.multiplayerGameTime;
 		int last = data.Count / 4 - 1;
-		if (sampleIndex > last) sampleIndex = 0;
 		while (sampleIndex < last && data [(sampleIndex + 1) * 4] <= t)
 			sampleIndex++;
 		int a = sampleIndex * 4;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.UI;
 
 /// <summary>
 /// The exit dialog of the back key on the play-now screen: yes quits the game, no closes the dialog.

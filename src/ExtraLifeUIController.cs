@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-// The continue offer after a crash: a ticket, a rewarded ad, or no; it declines itself when the countdown runs out.
+// The continue offer after a crash: a ticket, a rewarded ad, or no.
 public class ExtraLifeUIController : MonoBehaviour
 {
 	private static ExtraLifeUIController _instance;
@@ -19,12 +19,9 @@ public class ExtraLifeUIController : MonoBehaviour
 
 	public GameObject container;
 	public Text ticketsLabel;
-	public Text countdownLabel;
 	public GameObject ticketButtonGO;
 	public GameObject watchButtonGO;
-	public float duration = 5f;
 
-	private float endTime;
 	private bool rewarded;
 
 	public static bool isOpen
@@ -34,8 +31,6 @@ public class ExtraLifeUIController : MonoBehaviour
 
 	public void display()
 	{
-		// unscaled time, so the offer runs out even if the game is slowed or frozen
-		endTime = Time.realtimeSinceStartup + duration;
 		ticketsLabel.text = DataController.instance.tickets.ToString();
 		ticketButtonGO.SetActive(DataController.instance.tickets > 0);
 		if (!GarnodorTools.Mediation.IsRewardedReady())
@@ -43,7 +38,6 @@ public class ExtraLifeUIController : MonoBehaviour
 			GarnodorTools.Mediation.RequestRewarded();
 		}
 		watchButtonGO.SetActive(GarnodorTools.Mediation.IsRewardedReady());
-		updateCountdown();
 		container.SetActive(true);
 	}
 
@@ -52,45 +46,24 @@ public class ExtraLifeUIController : MonoBehaviour
 		container.SetActive(false);
 	}
 
-	void Update()
-	{
-		if (!container.activeSelf)
-		{
-			return;
-		}
-		watchButtonGO.SetActive(GarnodorTools.Mediation.IsRewardedReady());
-		if (updateCountdown() <= 0)
-		{
-			decline();
-		}
-	}
-
-	private float updateCountdown()
-	{
-		float left = Mathf.Max(0f, endTime - Time.realtimeSinceStartup);
-		countdownLabel.text = Mathf.CeilToInt(left).ToString();
-		return left;
-	}
-
 	public void buttonTicketClicked()
 	{
-		MenuSoundController.instance.playFromPool(AudioType.UI_CLICK);
-		if (DataController.instance.tickets <= 0)
+		if (!isOpen || DataController.instance.tickets <= 0)
 		{
 			return;
 		}
+		MenuSoundController.instance.playFromPool(AudioType.UI_CLICK);
 		hide();
 		GameController.instance.playerContinuesWithTicket();
 	}
 
 	public void buttonWatchClicked()
 	{
-		MenuSoundController.instance.playFromPool(AudioType.UI_CLICK);
-		if (!GarnodorTools.Mediation.IsRewardedReady())
+		if (!isOpen || !GarnodorTools.Mediation.IsRewardedReady())
 		{
-			GarnodorTools.Mediation.RequestRewarded();
 			return;
 		}
+		MenuSoundController.instance.playFromPool(AudioType.UI_CLICK);
 		hide();
 		rewarded = false;
 		GarnodorManager.mediationRewardedCompleteEvent += rewardedComplete;
@@ -100,12 +73,11 @@ public class ExtraLifeUIController : MonoBehaviour
 
 	public void buttonNoClicked()
 	{
+		if (!isOpen)
+		{
+			return;
+		}
 		MenuSoundController.instance.playFromPool(AudioType.UI_CLICK);
-		decline();
-	}
-
-	private void decline()
-	{
 		hide();
 		GameController.instance.playerDoesntContinueWithTicket();
 	}

@@ -20,10 +20,11 @@ public class FreeModeSettingsController : MonoBehaviour
 	public GameObject container;
 	public Text speedLabel;
 	public Text densityLabel;
+
 	// km/h
-	public float speed = 80f;
+	private float speed = 80f;
 	// 0..1
-	public float density = 0.5f;
+	private float density = 0.5f;
 
 	public static bool isOpen
 	{

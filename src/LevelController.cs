@@ -3,12 +3,7 @@ using UnityEngine;
 // Keeps the theme's road pieces (the children of this object) under and ahead of the player.
 public class LevelController : MonoBehaviour
 {
-	public float pieceLength = 100;
-
-	void Awake ()
-	{
-		enabled = false;
-	}
+	private const float pieceLength = 100;
 
 	public void resetLevel ()
 	{
@@ -18,8 +13,6 @@ public class LevelController : MonoBehaviour
 
 	void Update ()
 	{
-		if (GameController.carController == null)
-			return;
 		float playerZ = GameController.carController.transform.position.z;
 		int count = transform.childCount;
 		for (int i = 0; i < count; i++) {

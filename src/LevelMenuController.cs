@@ -29,7 +29,6 @@ public class LevelMenuController : MonoBehaviour
 	{
 		MenuController.menuState = MenuState.LEVELSELECT;
 		container.SetActive(true);
-		GarnodorTools.Analytics.LogScreen("Level Selection");
 	}
 
 	public void hide()

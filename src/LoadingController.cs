@@ -20,11 +20,6 @@ public class LoadingController : MonoBehaviour
 
 	public GameObject container;
 
-	public static bool isOpen
-	{
-		get { return instance.container.activeSelf; }
-	}
-
 	public static void display()
 	{
 		instance.container.SetActive(true);

@@ -1,5 +1,4 @@
 using UnityEngine;
-using System.Collections.Generic;
 
 /// <summary>
 /// Menu sounds and music; lives on the application object kept across scenes.
@@ -22,44 +21,34 @@ public class MenuSoundController : MonoBehaviour
 	// one clip per AudioType, indexed by its value
 	public AudioClip[] clips;
 	public AudioClip menuMusic;
-	public int poolSize = 4;
 
-	private List<AudioSource> pool;
+	private AudioSource[] pool;
 	private int next;
 	private AudioSource musicSource;
 
-	private void createSources()
+	void Awake()
 	{
-		if (pool != null)
+		pool = new AudioSource[4];
+		for (int i = 0; i < pool.Length; i++)
 		{
-			return;
-		}
-		pool = new List<AudioSource>();
-		for (int i = 0; i < poolSize; i++)
-		{
-			pool.Add(gameObject.AddComponent<AudioSource>());
+			pool[i] = gameObject.AddComponent<AudioSource>();
 		}
 		musicSource = gameObject.AddComponent<AudioSource>();
 		musicSource.clip = menuMusic;
 		musicSource.loop = true;
-		musicSource.volume = 0.6f;
 	}
 
 	public void playFromPool(AudioType type)
 	{
-		createSources();
-		// takes a source that is not playing, else the next one in turn
-		AudioSource source = pool.Find(s => !s.isPlaying) ?? pool[next++ % pool.Count];
+		AudioSource source = pool[next];
+		next = (next + 1) % pool.Length;
 		source.Stop();
-		source.clip = (clips != null && (int)type < clips.Length) ? clips[(int)type] : null;
-		source.volume = 1f;
-		source.pitch = 1f;
+		source.clip = (int)type < clips.Length ? clips[(int)type] : null;
 		source.Play();
 	}
 
 	public static void startMenuMusic()
 	{
-		instance.createSources();
 		if (!instance.musicSource.isPlaying)
 		{
 			instance.musicSource.Play();
@@ -68,7 +57,6 @@ public class MenuSoundController : MonoBehaviour
 
 	public static void stopMenuMusic()
 	{
-		instance.createSources();
 		instance.musicSource.Stop();
 	}
 }

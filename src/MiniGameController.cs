@@ -33,7 +33,6 @@ public class MiniGameController : MonoBehaviour
 	{
 		prizeLabel.text = string.Empty;
 		container.SetActive(true);
-		GarnodorTools.Analytics.LogScreen("Bonus Game");
 	}
 
 	void Update()

@@ -29,7 +29,6 @@ public class ModeSelectController : MonoBehaviour
 	{
 		MenuController.menuState = MenuState.MODESELECT;
 		container.SetActive(true);
-		GarnodorTools.Analytics.LogScreen("Mode Selection");
 	}
 
 	public void hide()

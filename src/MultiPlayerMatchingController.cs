@@ -26,10 +26,6 @@ public class MultiPlayerMatchingController : MonoBehaviour
 
 	private IEnumerator findGameEnumerator;
 
-	public static bool isOpen {
-		get { return instance.container.activeSelf; }
-	}
-
 	public static void hide ()
 	{
 		instance.stopMatching ();
@@ -46,14 +42,12 @@ public class MultiPlayerMatchingController : MonoBehaviour
 		stopMatching ();
 		// Reading the monitor's view also (re)starts it, so a race notices a lost connection.
 		if (!GarnodorTools.Tools.isConnected) {
-			PopupController.display (ScriptLocalization.error, ScriptLocalization.checkconnection);
-			PopupController.addButton (ScriptLocalization.ok, ButtonBackClicked, PopupButtonColor.YELLOW);
+			showError (ScriptLocalization.checkconnection);
 			return;
 		}
 		statusLabel.text = "Searching for an opponent...";
-		findGameEnumerator = MultiplayerConnection.Instance.FindGame (room, gameFound);
+		findGameEnumerator = MultiplayerConnection.Instance.FindGame (gameFound);
 		StartCoroutine (findGameEnumerator);
-		GarnodorTools.Analytics.LogScreen ("Multiplayer Matching - " + room.Name);
 	}
 
 	void gameFound (bool isSuccess, GameData gameData)
@@ -61,20 +55,23 @@ public class MultiPlayerMatchingController : MonoBehaviour
 		findGameEnumerator = null;
 		if (!isSuccess) {
 			statusLabel.text = string.Empty;
-			PopupController.display (ScriptLocalization.error, ScriptLocalization.unknownerror);
-			PopupController.addButton (ScriptLocalization.ok, ButtonBackClicked, PopupButtonColor.YELLOW);
+			showError (ScriptLocalization.unknownerror);
 			return;
 		}
-		RoomType room = MultiplayerConnection.SelectedRoomType;
 		statusLabel.text = gameData.Opponent.Name;
-		DataController.instance.removeCoins (room.Bet, DataController.CoinTransactionType.MULTIPLAYERBET);
-		MultiplayerConnection.GameData = gameData;
-		MultiplayerConnection.OpponentCarData = gameData.Car;
+		DataController.instance.removeCoins (MultiplayerConnection.SelectedRoomType.Bet, DataController.CoinTransactionType.MULTIPLAYERBET);
+		// Every multiplayer race is a one-way race in the city.
 		ApplicationController.laneType = LaneType.FOURLANES;
 		ApplicationController.selectedLevel = "city";
 		LoadingController.display ();
 		MenuSoundController.stopMenuMusic ();
 		Application.LoadLevel ("game");
+	}
+
+	void showError (string message)
+	{
+		PopupController.display (ScriptLocalization.error, message);
+		PopupController.addButton (ScriptLocalization.ok, ButtonBackClicked, PopupButtonColor.YELLOW);
 	}
 
 	void stopMatching ()
@@ -88,7 +85,6 @@ public class MultiPlayerMatchingController : MonoBehaviour
 	public void ButtonBackClicked ()
 	{
 		hide ();
-		MenuController.menuState = MenuState.ROOMSELECT;
 		MultiPlayerRoomsController.instance.Display ();
 	}
 }

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using System.Collections.Generic;
 using I2.Loc;
 
 /// <summary>
@@ -37,25 +36,21 @@ public class MultiPlayerRoomsController : MonoBehaviour
 		for (int i = roomList.childCount - 1; i >= 0; i--) {
 			Destroy (roomList.GetChild (i).gameObject);
 		}
-		List<RoomType> rooms = ApplicationController.instance.syncedData.rooms;
-		for (int i = 0; rooms != null && i < rooms.Count; i++) {
-			int index = i;
-			GameObject go = new GameObject (rooms [i].Name);
+		foreach (RoomType room in ApplicationController.instance.syncedData.rooms) {
+			GameObject go = new GameObject (room.Name);
 			go.transform.SetParent (roomList, false);
-			go.AddComponent<Button> ().onClick.AddListener (() => RoomClicked (index));
+			go.AddComponent<Button> ().onClick.AddListener (() => RoomClicked (room));
 			GameObject label = new GameObject ("label");
 			label.transform.SetParent (go.transform, false);
-			label.AddComponent<Text> ().text = rooms [i].Name + "  " + rooms [i].Bet.ToString ("N0") + "  " + rooms [i].TargetDistance + " km";
+			label.AddComponent<Text> ().text = room.Name + "  " + room.Bet.ToString ("N0") + "  " + room.TargetDistance + " km";
 		}
 		coinsLabel.text = DataController.instance.coins.ToString ("N0");
 		container.SetActive (true);
-		GarnodorTools.Analytics.LogScreen ("Multiplayer Rooms");
 	}
 
-	public void RoomClicked (int index)
+	void RoomClicked (RoomType room)
 	{
 		MenuSoundController.instance.playFromPool (AudioType.UI_CLICK);
-		RoomType room = ApplicationController.instance.syncedData.rooms [index];
 		if (room.Bet > DataController.instance.coins) {
 			PopupController.display (ScriptLocalization.warning, ScriptLocalization.notenoughcoinsforroom);
 			PopupController.addButton (ScriptLocalization.no, null, PopupButtonColor.GRAY);
@@ -64,7 +59,6 @@ public class MultiPlayerRoomsController : MonoBehaviour
 		}
 		MultiplayerConnection.SelectedRoomType = room;
 		Hide ();
-		MenuController.menuState = MenuState.MATCHING;
 		MultiPlayerMatchingController.instance.Display ();
 	}
 

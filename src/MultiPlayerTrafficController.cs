@@ -21,16 +21,10 @@ public class MultiPlayerTrafficController : MonoBehaviour
 
 	void Start ()
 	{
-		float target = MultiplayerConnection.SelectedRoomType.TargetDistance;
-		int count = (int)((Mathf.Max (target, 1f) * 1000 + 400 - 80) / 45) + 1;
-		Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject> ();
-		for (int i = 0; i < count; i++) {
-			string model = models [i % models.Length];
-			if (!prefabs.ContainsKey (model)) {
-				prefabs [model] = Resources.Load<GameObject> ("Traffic/" + model);
-			}
-			GameObject go = Instantiate (prefabs [model]) as GameObject;
-			go.name = model;
+		// Up to 400 m past the finish line (past the first kilometre for a race without one).
+		float end = Mathf.Max (MultiplayerConnection.SelectedRoomType.TargetDistance, 1f) * 1000 + 400;
+		for (int i = 0; 80 + i * 45 <= end; i++) {
+			GameObject go = Instantiate (Resources.Load<GameObject> ("Traffic/" + models [i % models.Length])) as GameObject;
 			go.transform.SetParent (transform, false);
 			AIController ai = go.GetComponent<AIController> ();
 			ai.init (new Vector3 (lanes [lanePattern [i % lanePattern.Length]], 0, 80 + i * 45), 50 + 10 * ((i * 3) % 5), 1);

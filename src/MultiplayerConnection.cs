@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections;
-using System.Collections.Generic;
 using Common;
 
 /// <summary>
@@ -81,35 +80,30 @@ public class MultiplayerConnection : MonoBehaviour
 		}
 	}
 
-	public IEnumerator FindGame (RoomType room, Action<bool, GameData> callback)
+	public IEnumerator FindGame (Action<bool, GameData> callback)
 	{
-		return askForGame (room, false, callback);
+		return askForGame (false, callback);
 	}
 
 	/// <summary>
-	/// Asks the same opponent again after giving them two seconds to accept; stops as soon as
-	/// IsRematchRequested is cleared.
+	/// Asks the same opponent again after giving them two seconds to accept; a request cancelled
+	/// meanwhile (IsRematchRequested cleared) gets no answer.
 	/// </summary>
 	public IEnumerator RematchOpponent (Action<bool, GameData> callback)
 	{
 		IsRematchRequested = true;
 		float until = Time.realtimeSinceStartup + 2f;
 		while (Time.realtimeSinceStartup < until) {
-			if (!IsRematchRequested) {
-				yield break;
-			}
 			yield return null;
 		}
-		yield return askForGame (SelectedRoomType, true, callback);
+		yield return askForGame (true, callback);
 	}
 
-	IEnumerator askForGame (RoomType room, bool isRematch, Action<bool, GameData> callback)
+	IEnumerator askForGame (bool isRematch, Action<bool, GameData> callback)
 	{
-		WWWForm form = newForm (room);
+		WWWForm form = newForm ();
 		if (isRematch) {
-			form.AddField ("rematch", 1);
-			form.AddField ("opponent_id", GameData != null && GameData.Opponent != null ? GameData.Opponent.Id : 0);
-			form.AddField ("opponent_name", GameData != null && GameData.Opponent != null ? GameData.Opponent.Name ?? string.Empty : string.Empty);
+			form.AddField ("opponent_id", GameData.Opponent.Id);
 		}
 		WWW www = new WWW (Constants.urlMultiplayerFindGame, form);
 		yield return www;
@@ -119,29 +113,13 @@ public class MultiplayerConnection : MonoBehaviour
 			yield break;
 		}
 		IsRematchRequested = false;
-
-		GameData data = null;
-		if (isConnected) {
-			try {
-				data = JsonUtility.FromJson<GameData> (www.text);
-			}
-			catch (Exception e) {
-				Debug.Log ("find game answer unreadable: " + e.Message);
-			}
-		}
-		if (data == null || data.Car == null || data.MultiplayerData == null) {
-			if (callback != null) {
-				callback (false, null);
-			}
+		if (!isConnected) {
+			callback (false, null);
 			yield break;
 		}
-
-		SelectedRoomType = room;
-		GameData = data;
-		OpponentCarData = data.Car;
-		if (callback != null) {
-			callback (true, data);
-		}
+		GameData = JsonUtility.FromJson<GameData> (www.text);
+		OpponentCarData = GameData.Car;
+		callback (true, GameData);
 	}
 
 	/// <summary>
@@ -150,25 +128,16 @@ public class MultiplayerConnection : MonoBehaviour
 	/// </summary>
 	public void SaveGame (Action<bool> onDone, GameData against, bool isWin, bool isFinished)
 	{
-		if (against == null) {
-			against = GameData;
-		}
 		GameData race = new GameData ();
-		race.IsPlayer1 = against != null && against.IsPlayer1;
-		race.SelfFinished = isFinished;
-		race.Room = SelectedRoomType != null ? SelectedRoomType.Name : string.Empty;
+		race.IsPlayer1 = (against ?? GameData).IsPlayer1;
 		race.Car = CarData;
-		race.MultiplayerData.CarData = new List<float> (GameController.multiplayerDataCar);
-		foreach (IngameData data in GameController.multiplayerDataEvents) {
-			race.MultiplayerData.Events.Add (data.ToRecord ());
-		}
+		race.MultiplayerData.CarData = GameController.multiplayerDataCar;
+		race.MultiplayerData.Events = GameController.multiplayerDataEvents;
 
-		WWWForm form = newForm (SelectedRoomType);
-		form.AddField ("opponent_id", against != null && against.Opponent != null ? against.Opponent.Id : 0);
+		WWWForm form = newForm ();
 		form.AddField ("result", isWin ? 1 : 0);
 		// Only a race recorded to its finish can be ridden against later.
 		form.AddField ("finished", isFinished && GameController.isRecording ? 1 : 0);
-		form.AddField ("finish_time", GameController.multiplayerSelfFinishTime.ToString (System.Globalization.CultureInfo.InvariantCulture));
 		form.AddField ("race", JsonUtility.ToJson (race));
 		StartCoroutine (post (form, onDone));
 	}
@@ -183,12 +152,12 @@ public class MultiplayerConnection : MonoBehaviour
 		}
 	}
 
-	static WWWForm newForm (RoomType room)
+	static WWWForm newForm ()
 	{
 		WWWForm form = new WWWForm ();
 		form.AddField ("user_id", DataController.instance.user_id);
 		form.AddField ("pass", DataController.instance.pass);
-		form.AddField ("room", room != null ? room.Name : string.Empty);
+		form.AddField ("room", SelectedRoomType.Name);
 		return form;
 	}
 }

@@ -29,12 +29,11 @@ public class MultiplayerUIController : MonoBehaviour
 
 	void Update ()
 	{
-		CarController opponent = GameController.opponentController;
-		if (!racePanel.activeSelf || opponent == null) {
+		if (!racePanel.activeSelf) {
 			return;
 		}
 		float target = MultiplayerConnection.SelectedRoomType.TargetDistance;
-		float distance = opponent.transform.position.z / 1000f;
+		float distance = GameController.opponentController.transform.position.z / 1000f;
 		opponentDistanceLabel.text = (target > 0 ? Mathf.Min (distance, target) : distance).ToString ("0.00") + " km";
 		opponentMultiplierLabel.text = GameController.opponentScoreMultiplier > 1 ? "x" + GameController.opponentScoreMultiplier : string.Empty;
 	}
@@ -54,7 +53,6 @@ public class MultiplayerUIController : MonoBehaviour
 			SoundController.instance.playFromPool (AudioType.AUDIENCE_WIN);
 		}
 		MultiplayerConnection.Instance.SaveGame (null, null, isWin, true);
-		GarnodorTools.Analytics.LogEvent ("Multiplayer", isWin ? "Won" : "Lost", MultiplayerConnection.SelectedRoomType.Name);
 	}
 
 	public void UpdateOpponentFinishTime ()
@@ -75,10 +73,5 @@ public class MultiplayerUIController : MonoBehaviour
 	public void ButtonHomeClicked ()
 	{
 		InputController.instance.homeClicked ();
-	}
-
-	public void ButtonCancelRematchClicked ()
-	{
-		GameController.instance.rematchCancelButtonClicked ();
 	}
 }

@@ -36,11 +36,7 @@ public class PopupController : MonoBehaviour
 	public static void display(string title, string message)
 	{
 		// a new popup replaces the buttons of the last one
-		Transform buttons = instance.buttonContainer.transform;
-		for (int i = buttons.childCount - 1; i >= 0; i--)
-		{
-			Destroy(buttons.GetChild(i).gameObject);
-		}
+		removeButtons(instance.buttonContainer);
 		instance.titleLabel.text = title;
 		instance.messageLabel.text = message;
 		instance.container.SetActive(true);
@@ -48,19 +44,38 @@ public class PopupController : MonoBehaviour
 
 	public static void addButton(string label, UnityAction action, PopupButtonColor color)
 	{
-		GameObject go = Utilities.AddChild(instance.buttonContainer, Resources.Load("UI/PopupButton") as GameObject);
-		go.name = label;
-		go.transform.Find("label").GetComponent<Text>().text = label;
-		go.transform.Find("bg").GetComponent<Image>().color = color == PopupButtonColor.YELLOW ? instance.yellowColor : instance.grayColor;
-		go.GetComponent<Button>().onClick.AddListener(() =>
+		GameObject go = addButton(instance.buttonContainer, label, () =>
 		{
-			MenuSoundController.instance.playFromPool(AudioType.UI_CLICK);
 			hide();
 			if (action != null)
 			{
 				action();
 			}
 		});
+		go.transform.Find("bg").GetComponent<Image>().color = color == PopupButtonColor.YELLOW ? instance.yellowColor : instance.grayColor;
+	}
+
+	/// <summary>
+	/// A popup button under parent that clicks, then runs action; the store's rows use it too.
+	/// </summary>
+	public static GameObject addButton(GameObject parent, string label, UnityAction action)
+	{
+		GameObject go = Utilities.AddChild(parent, Resources.Load("UI/PopupButton") as GameObject);
+		go.transform.Find("label").GetComponent<Text>().text = label;
+		go.GetComponent<Button>().onClick.AddListener(() =>
+		{
+			MenuSoundController.instance.playFromPool(AudioType.UI_CLICK);
+			action();
+		});
+		return go;
+	}
+
+	public static void removeButtons(GameObject parent)
+	{
+		for (int i = parent.transform.childCount - 1; i >= 0; i--)
+		{
+			Destroy(parent.transform.GetChild(i).gameObject);
+		}
 	}
 
 	public static void hide()

@@ -1,7 +1,8 @@
 using UnityEngine;
+using UnityEngine.UI;
 
 /// <summary>
-/// A promotion popup at start-up; the synced data holds no promotion, so there is none to show.
+/// The promotion of the synced data, shown at start-up; its button opens the promoted page.
 /// </summary>
 public class PromotionController : MonoBehaviour
 {
@@ -19,10 +20,18 @@ public class PromotionController : MonoBehaviour
 	}
 
 	public GameObject container;
+	public Text titleLabel;
+	public Text textLabel;
 
+	private static Promotion promotion
+	{
+		get { return ApplicationController.instance.syncedData.promotion; }
+	}
+
+	// an unset promotion may still exist with empty fields
 	public static bool hasPromotion
 	{
-		get { return false; }
+		get { return promotion != null && !string.IsNullOrEmpty(promotion.title); }
 	}
 
 	public static bool isOpen
@@ -32,7 +41,15 @@ public class PromotionController : MonoBehaviour
 
 	public static void display()
 	{
+		instance.titleLabel.text = promotion.title;
+		instance.textLabel.text = promotion.text;
 		instance.container.SetActive(true);
+	}
+
+	public void buttonOpenClicked()
+	{
+		Application.OpenURL(promotion.url);
+		buttonCloseClicked();
 	}
 
 	public void buttonCloseClicked()

@@ -34,12 +34,11 @@ public class SettingsController : MonoBehaviour
 	{
 		instance.updateLabels();
 		instance.container.SetActive(true);
-		GarnodorTools.Analytics.LogScreen("Settings");
 	}
 
 	private void updateLabels()
 	{
-		qualityLabel.text = qualityNames[Mathf.Clamp(DataController.instance.qualityLevel, 0, 2)];
+		qualityLabel.text = qualityNames[DataController.instance.qualityLevel];
 		controlLabel.text = DataController.instance.controlMode.ToString();
 	}
 
@@ -47,7 +46,7 @@ public class SettingsController : MonoBehaviour
 	public void buttonQualityClicked(int level)
 	{
 		MenuSoundController.instance.playFromPool(AudioType.UI_CLICK);
-		DataController.instance.qualityLevel = Mathf.Clamp(level, 0, 2);
+		DataController.instance.qualityLevel = level;
 		updateLabels();
 	}
 

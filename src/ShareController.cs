@@ -20,7 +20,6 @@ public class ShareController : MonoBehaviour
 	}
 
 	public GameObject container;
-	public RawImage picture;
 	public Text titleLabel;
 
 	public static bool isOpen

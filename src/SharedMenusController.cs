@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Widgets shared by the menu screens: the sign-in button, the player level, the coins and tickets.
+/// Widgets shared by the menu screens: the sign-in button, the player level and the coins.
 /// </summary>
 public class SharedMenusController : MonoBehaviour
 {
@@ -24,7 +24,6 @@ public class SharedMenusController : MonoBehaviour
 	public Text levelLabel;
 	public Image levelProgress;
 	public Text coinsLabel;
-	public Text ticketsLabel;
 	public ParticleSystem coinParticles;
 
 	public bool signInActive
@@ -45,7 +44,6 @@ public class SharedMenusController : MonoBehaviour
 		levelLabel.text = DataController.instance.playerLevel.ToString();
 		levelProgress.fillAmount = level - Mathf.Floor(level);
 		coinsLabel.text = DataController.instance.coins.ToString("N0");
-		ticketsLabel.text = DataController.instance.tickets.ToString();
 	}
 
 	public static void playCoinParticles()

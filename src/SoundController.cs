@@ -23,13 +23,15 @@ public class SoundController : MonoBehaviour
 	public AudioClip nitroClip;
 	// one clip per AudioType, indexed by its value
 	public AudioClip[] clips = new AudioClip[9];
-	public int poolSize = 4;
-	public float idleRPM = 1000f;
-	public float maxRPM = 8000f;
-	public float minEnginePitch = 0.6f;
-	public float maxEnginePitch = 2f;
-	public float slowMotionPitch = 0.5f;
-	public float fadeDuration = 1f;
+
+	private const int poolSize = 4;
+	// the rpm range of CarController: idle to the top of a gear
+	private const float idleRPM = 1000f;
+	private const float maxRPM = 8000f;
+	private const float minEnginePitch = 0.6f;
+	private const float maxEnginePitch = 2f;
+	private const float slowMotionPitch = 0.5f;
+	private const float fadeDuration = 1f;
 
 	private AudioSource[] pool;
 	private int nextPoolIndex;
@@ -63,11 +65,7 @@ public class SoundController : MonoBehaviour
 
 	void Update()
 	{
-		CarController car = GameController.carController;
-		if (car != null)
-		{
-			engineSource.pitch = Mathf.Lerp(minEnginePitch, maxEnginePitch, (car.currentRPM - idleRPM) / (maxRPM - idleRPM)) * pitchFactor;
-		}
+		engineSource.pitch = Mathf.Lerp(minEnginePitch, maxEnginePitch, (GameController.carController.currentRPM - idleRPM) / (maxRPM - idleRPM)) * pitchFactor;
 	}
 
 	public void playFromPool(AudioType type)
@@ -75,7 +73,7 @@ public class SoundController : MonoBehaviour
 		AudioSource source = pool[nextPoolIndex];
 		nextPoolIndex = (nextPoolIndex + 1) % pool.Length;
 		source.Stop();
-		source.clip = (int)type < clips.Length ? clips[(int)type] : null;
+		source.clip = clips[(int)type];
 		source.pitch = pitchFactor;
 		source.Play();
 	}

@@ -32,27 +32,19 @@ public class StarterPackController : MonoBehaviour
 	{
 		instance.container.SetActive(true);
 		instance.Update();
-		GarnodorTools.Analytics.LogScreen("Starter Pack");
 	}
 
 	void Update()
 	{
-		StarterPack pack = ApplicationController.instance.syncedData.starterPack;
-		if (!container.activeSelf || pack == null)
+		if (!container.activeSelf)
 		{
 			return;
 		}
+		StarterPack pack = ApplicationController.instance.syncedData.starterPack;
 		// the pack lasts duration seconds from the install, as MenuController.displayStarterPackIcon counts
 		int left = Mathf.Max(0, DataController.instance.installTimeStamp + pack.duration - Utilities.currentTimestamp);
 		coinsLabel.text = pack.coins.ToString("N0");
 		timeLeftLabel.text = string.Format("{0:00}:{1:00}:{2:00}", left / 3600, left / 60 % 60, left % 60);
-	}
-
-	public void buttonBuyClicked()
-	{
-		MenuSoundController.instance.playFromPool(AudioType.UI_CLICK);
-		PopupController.display(I2.Loc.ScriptLocalization.warning, "Purchases are not available.");
-		PopupController.addButton(I2.Loc.ScriptLocalization.ok, null, PopupButtonColor.YELLOW);
 	}
 
 	public void buttonCloseClicked()

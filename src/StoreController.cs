@@ -1,6 +1,4 @@
 using UnityEngine;
-using UnityEngine.UI;
-using UnityEngine.Events;
 using System;
 using System.Collections;
 
@@ -28,9 +26,6 @@ public class StoreController : MonoBehaviour
 	public GameObject container;
 	public GameObject freeTab;
 	public GameObject paidTab;
-	public GameObject freeOffersContainer;
-	public GameObject packsContainer;
-	public int[] packCoins = { 25000, 60000, 150000, 400000 };
 
 	public static bool isOpen
 	{
@@ -41,7 +36,6 @@ public class StoreController : MonoBehaviour
 	{
 		container.SetActive(true);
 		tabFreeClicked();
-		GarnodorTools.Analytics.LogScreen("Store");
 	}
 
 	public void hide(bool clicked)
@@ -57,13 +51,14 @@ public class StoreController : MonoBehaviour
 	{
 		freeTab.SetActive(true);
 		paidTab.SetActive(false);
-		clear(freeOffersContainer);
+		PopupController.removeButtons(freeTab);
 		foreach (FreeOfferType type in Enum.GetValues(typeof(FreeOfferType)))
 		{
 			FreeOffer offer = getOfferWithType(type);
+			// the mail offer is the startup invite popup's
 			if (offer != null && type != FreeOfferType.MAIL)
 			{
-				addRow(freeOffersContainer, type + " +" + offer.offerData.coins.ToString("N0"), () => buttonOfferClicked(offer));
+				PopupController.addButton(freeTab, type + " +" + offer.offerData.coins.ToString("N0"), () => buttonOfferClicked(offer));
 			}
 		}
 	}
@@ -72,17 +67,14 @@ public class StoreController : MonoBehaviour
 	{
 		freeTab.SetActive(false);
 		paidTab.SetActive(true);
-		clear(packsContainer);
-		for (int i = 0; i < packCoins.Length; i++)
-		{
-			int index = i;
-			addRow(packsContainer, string.Format(I2.Loc.ScriptLocalization.bonus_coin, packCoins[i].ToString("N0")), () => buttonPackClicked(index));
-		}
 	}
 
-	public void buttonPackClicked(int index)
+	/// <summary>
+	/// Every buy button (coin packs, starter pack, tickets) ends here: purchases stay unpaid.
+	/// </summary>
+	public static void buttonBuyClicked()
 	{
-		// purchases stay unpaid: nothing is granted
+		MenuSoundController.instance.playFromPool(AudioType.UI_CLICK);
 		PopupController.display(I2.Loc.ScriptLocalization.warning, "Purchases are not available.");
 		PopupController.addButton(I2.Loc.ScriptLocalization.ok, null, PopupButtonColor.YELLOW);
 	}
@@ -93,14 +85,8 @@ public class StoreController : MonoBehaviour
 		{
 			return null;
 		}
-		foreach (FreeOfferData data in ApplicationController.instance.syncedData.offers)
-		{
-			if (data.type == type)
-			{
-				return new FreeOffer(data);
-			}
-		}
-		return null;
+		FreeOfferData data = ApplicationController.instance.syncedData.offers.Find(o => o.type == type);
+		return data != null ? new FreeOffer(data) : null;
 	}
 
 	public void buttonOfferClicked(FreeOffer offer)
@@ -111,13 +97,11 @@ public class StoreController : MonoBehaviour
 			return;
 		}
 		Application.OpenURL(offer.offerData.url);
-		// the done flag of RATE and FBLIKE is offerRateCompleted and offerFacebookCompleted
 		DataController.instance.setOfferCompleted(type, true);
 		DataController.instance.addCoins(offer.offerData.coins, DataController.CoinTransactionType.FREEOFFER);
 		MenuSoundController.instance.playFromPool(AudioType.COIN_COUNTING);
 		SharedMenusController.playCoinParticles();
-		GarnodorTools.Analytics.LogEvent("Store", "Free Offer", type.ToString());
-		if (isOpen && freeTab.activeSelf)
+		if (freeTab.activeInHierarchy)
 		{
 			tabFreeClicked();
 		}
@@ -136,21 +120,5 @@ public class StoreController : MonoBehaviour
 	{
 		yield return new WaitForSeconds(1f);
 		LoadingController.hide();
-	}
-
-	private static void clear(GameObject parent)
-	{
-		for (int i = parent.transform.childCount - 1; i >= 0; i--)
-		{
-			Destroy(parent.transform.GetChild(i).gameObject);
-		}
-	}
-
-	private static void addRow(GameObject parent, string label, UnityAction action)
-	{
-		GameObject go = Utilities.AddChild(parent, Resources.Load("UI/PopupButton") as GameObject);
-		go.name = label;
-		go.transform.Find("label").GetComponent<Text>().text = label;
-		go.GetComponent<Button>().onClick.AddListener(action);
 	}
 }

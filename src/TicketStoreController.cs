@@ -33,13 +33,6 @@ public class TicketStoreController : MonoBehaviour
 		instance.container.SetActive(true);
 	}
 
-	public void buttonBuyClicked()
-	{
-		MenuSoundController.instance.playFromPool(AudioType.UI_CLICK);
-		PopupController.display(I2.Loc.ScriptLocalization.warning, "Purchases are not available.");
-		PopupController.addButton(I2.Loc.ScriptLocalization.ok, null, PopupButtonColor.YELLOW);
-	}
-
 	public void buttonCloseClicked()
 	{
 		MenuSoundController.instance.playFromPool(AudioType.UI_CLICK);

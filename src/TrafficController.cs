@@ -4,10 +4,11 @@ using System.Collections.Generic;
 public class TrafficController : MonoBehaviour
 {
 	public int maxAICount = 10;
-	public string[] trafficNames = { "Sedan_1A", "Bus_1A", "Bus_1B", "Interceptor_1A" };
-	public float minSpeed = 40;
-	public float maxSpeed = 80;
-	public float spawnAhead = 200;
+
+	private static readonly string[] trafficNames = { "Sedan_1A", "Bus_1A", "Bus_1B", "Interceptor_1A" };
+	private const float minSpeed = 40;
+	private const float maxSpeed = 80;
+	private const float spawnAhead = 200;
 
 	private List<AIController> cars = new List<AIController> ();
 	private GameObject[] prefabs;
@@ -32,10 +33,7 @@ public class TrafficController : MonoBehaviour
 
 	void Update ()
 	{
-		CarController player = GameController.carController;
-		if (player == null)
-			return;
-		float playerZ = player.transform.position.z;
+		float playerZ = GameController.carController.transform.position.z;
 		bool isFirstFill = float.IsNaN (lastSpawnZ);
 		if (isFirstFill)
 			lastSpawnZ = playerZ + 40;
@@ -64,8 +62,7 @@ public class TrafficController : MonoBehaviour
 		else {
 			x = -5.25f + 3.5f * Random.Range (0, 4);
 		}
-		float speed = ApplicationController.gameType == GameType.FREE_RIDE && GameController.instance.freeModeSpeed >= 0 ?
-			GameController.instance.freeModeSpeed : Random.Range (minSpeed, maxSpeed);
+		float speed = ApplicationController.gameType == GameType.FREE_RIDE ? GameController.instance.freeModeSpeed : Random.Range (minSpeed, maxSpeed);
 		ai.init (new Vector3 (x, 0, z), speed, direction);
 		cars.Add (ai);
 	}

@@ -18,7 +18,9 @@ public class RaceTests
 
 		Game.Run("call InputController.gasDown", "wait 4");
 		Assert.True(speed > 100, "speed " + speed);
-		Assert.Contains("speed: " + Mathf.CeilToInt(speed), Game.Run("wait 0.2", "show"));
+		string shown = Game.Run("wait 0.2", "show");
+		Assert.Contains("container/speed: " + Mathf.CeilToInt(speed), shown);
+		Assert.Contains("dash/speed: " + Mathf.Ceil(speed), shown);
 		Assert.True(GameController.carController.getDistance() > 0.05f);
 
 		Game.Until(() => GameController.selfScore > 0);
@@ -45,9 +47,15 @@ public class RaceTests
 		Game.Run("call InputController.nitroUp", "wait 4");
 		Assert.True(speed <= top + 1, speed + " after " + top);
 
+		GameStopFlare flare = GameController.carController.GetComponentInChildren<GameFlareController>().flares[0];
+		Assert.False(flare.renderer.enabled);
 		Game.Run("call InputController.brakeDown", "wait 1");
 		Assert.True(speed < top - 30, speed + " after " + top);
 		Assert.True(GameController.isBrakeUsed);
+		Assert.True(flare.renderer.enabled);
+		Assert.Equal(flare.container, flare.flare.parent);
+		Game.Run("call InputController.brakeUp", "wait 0.1");
+		Assert.False(flare.renderer.enabled);
 	}
 
 	[Fact]

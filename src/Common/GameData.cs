@@ -12,25 +12,22 @@ namespace Common
 
 	/// <summary>
 	/// One rider's race: CarData holds four floats per 0.1 s sample (race time, x, z, speed in
-	/// km/h); Events the recorded events in time order, flat for the wire.
+	/// km/h); Events the recorded events in time order.
 	/// </summary>
 	[Serializable]
 	public class MultiplayerData
 	{
 		public List<float> CarData = new List<float>();
-		public List<IngameRecord> Events = new List<IngameRecord>();
+		public List<IngameData> Events = new List<IngameData>();
 		int nextEvent;
 
 		public bool HasIngameDataLeft {
-			get { return Events != null && nextEvent < Events.Count; }
+			get { return nextEvent < Events.Count; }
 		}
 
-		/// <summary>
-		/// The next event rebuilt as its own kind; null for a kind this game does not know.
-		/// </summary>
 		public IngameData GetNextIngameData()
 		{
-			return HasIngameDataLeft ? Events[nextEvent++].ToData() : null;
+			return Events[nextEvent++].ToKind();
 		}
 	}
 
@@ -43,7 +40,6 @@ namespace Common
 	{
 		public bool IsPlayer1;
 		public bool SelfFinished;
-		public string Room;
 		public Opponent Opponent = new Opponent();
 		public MultiPlayerCarData Car;
 		public MultiplayerData MultiplayerData = new MultiplayerData();

@@ -12,7 +12,7 @@ namespace UnityEngine
 {
 	public static class EngineHost
 	{
-		public const float Step = 1f / 30f;
+		internal const float Step = 1f / 30f;
 		const BindingFlags All = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 		internal class Inv { public MonoBehaviour mb; public string m; public double due; }
 
@@ -20,7 +20,7 @@ namespace UnityEngine
 		internal static readonly List<GameObject> objects = new List<GameObject>();
 		internal static readonly List<Component> comps = new List<Component>();
 		internal static readonly List<Inv> invokes = new List<Inv>();
-		static readonly List<Coroutine> routines = new List<Coroutine>();
+		internal static readonly List<Coroutine> routines = new List<Coroutine>();
 		static readonly List<Object> destroys = new List<Object>();
 		static readonly Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo>();
 		internal static List<Component> deferred;   // set while a scene or a prefab copy is being built
@@ -78,8 +78,7 @@ namespace UnityEngine
 				if (c.on && !c.started && !c.destroyed) { c.started = true; Call(c, "Start"); }
 			foreach (var c in snap) if (c.on && c.started && !c.destroyed) Call(c, "Update");
 			foreach (var co in routines.ToArray())
-				if (!co.done && !co.eof && Time.frameCount >= co.frame && Time.timeD + 1e-6 >= co.time
-					&& (co.www == null || co.www.isDone) && (co.sub == null || co.sub.done)) Resume(co);
+				if (!co.done && !co.eof && Time.frameCount >= co.frame && Time.timeD + 1e-6 >= co.time && (co.www == null || co.www.isDone)) Resume(co);
 			foreach (var i in invokes.ToArray())
 			{
 				if (Time.timeD + 1e-6 < i.due || !invokes.Remove(i) || i.mb.destroyed) continue;
@@ -106,11 +105,6 @@ namespace UnityEngine
 		public static void Wait(float seconds)
 		{
 			for (int n = (int)Math.Ceiling(seconds / Step - 1e-3); n > 0; n--) Frame();
-		}
-
-		public static void ApplicationPause(bool paused)
-		{
-			foreach (var c in comps.ToArray()) if (c.on && !c.destroyed) Call(c, "OnApplicationPause", paused);
 		}
 
 		internal static void RequestLevel(string name) => pendingLevel = name;
@@ -277,11 +271,6 @@ namespace UnityEngine
 			return co;
 		}
 
-		internal static void StopCoroutines(MonoBehaviour mb, IEnumerator e)
-		{
-			foreach (var r in routines) if (r.owner == (object)mb && (e == null || r.root == e)) r.done = true;
-		}
-
 		static void Resume(Coroutine co)
 		{
 			while (!co.done)
@@ -299,31 +288,27 @@ namespace UnityEngine
 				}
 				object y = e.Current;
 				if (y is IEnumerator sub) { co.stack.Push(sub); continue; }
-				co.frame = Time.frameCount + 1; co.time = 0; co.www = null; co.sub = null;
+				co.frame = Time.frameCount + 1; co.time = 0; co.www = null;
 				if (y is WaitForSeconds w) co.time = Time.timeD + w.seconds;
 				else if (y is WaitForEndOfFrame) co.eof = true;
 				else if (y is WWW www) co.www = www;
-				else if (y is Coroutine c) co.sub = c;
 				return;
 			}
 		}
 
 		// ---- Instantiate: a copy of a GameObject tree (live or a prefab template) ----
-		internal static Object Instantiate(Object orig, Transform parent)
+		internal static Object Instantiate(Object orig)
 		{
-			if (orig is null || orig.destroyed) throw new ArgumentException("The Object you want to instantiate is null.");
-			var src = orig as GameObject ?? (orig as Component)?.gameObject;
-			if (src == null) return orig.Copy();
+			if (!(orig is GameObject src) || src.destroyed) throw new ArgumentException("The Object you want to instantiate is null.");
 			bool outer = deferred == null;
 			var list = outer ? deferred = new List<Component>() : deferred;
 			var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
 			var pairs = new List<(Component, Component)>();
 			var root = CloneTree(src, map, pairs);
 			root.name = src.name + "(Clone)";
-			if (parent != null) SetParent(root.transform, parent, false);
 			foreach (var (s, d) in pairs) CopyFields(s, d, map);
 			if (outer) Finish(list);
-			return orig is Component oc ? (Object)map[oc] : root;
+			return root;
 		}
 
 		static GameObject CloneTree(GameObject s, Dictionary<object, object> map, List<(Component, Component)> pairs)
@@ -346,7 +331,7 @@ namespace UnityEngine
 		static bool IsList(Type t) => t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>);
 		static bool SerClass(Type t) => t.IsClass && !t.IsAbstract && !t.IsArray && !typeof(Object).IsAssignableFrom(t)
 			&& !(t.Namespace ?? "").StartsWith("System") && t.IsDefined(typeof(SerializableAttribute), false);
-		static bool Serialized(FieldInfo f) => !f.IsInitOnly && !f.IsLiteral && !f.IsDefined(typeof(NonSerializedAttribute)) && (f.IsPublic || f.IsDefined(typeof(SerializeField)));
+		static bool Serialized(FieldInfo f) => f.IsPublic && !f.IsInitOnly && !f.IsLiteral && !f.IsDefined(typeof(NonSerializedAttribute));
 
 		static void CopyFields(Component s, Component d, Dictionary<object, object> map)
 		{
@@ -395,7 +380,7 @@ namespace UnityEngine
 
 		static void FillField(object owner, FieldInfo f, Func<Transform> under, Component origin, int depth)
 		{
-			if (!Serialized(f) || f.IsDefined(typeof(HideInInspector))) return;
+			if (!Serialized(f)) return;
 			var ft = f.FieldType;
 			var v = f.GetValue(owner);
 			if (v != null && !(SerClass(ft) && !IsEngine(ft))) return;
@@ -405,7 +390,7 @@ namespace UnityEngine
 				if (ft == typeof(GameObject)) nv = Child(under(), f.Name).gameObject;
 				else if (typeof(Transform).IsAssignableFrom(ft)) nv = Child(under(), f.Name);
 				else if (!typeof(Component).IsAssignableFrom(ft) || ft == typeof(Behaviour) || ft == typeof(MonoBehaviour) || ft == typeof(Component)) return;
-				else if (IsEngine(ft)) { var ch = Child(under(), f.Name); nv = ch.GetComponent(ft) ?? Placeholder(ch.gameObject, ft); }
+				else if (IsEngine(ft)) { var ch = Child(under(), f.Name); nv = ch.gameObject.GetComponent(ft) ?? Placeholder(ch.gameObject, ft); }
 				else
 				{
 					var root = origin.transform.root;
@@ -439,7 +424,7 @@ namespace UnityEngine
 
 		static Component Placeholder(GameObject g, Type t)
 		{
-			var c = g.AddComponent(t);
+			var c = AddComponent(g, t);
 			if (c is ScrollRect sr && sr.content == null) sr.content = (RectTransform)Child(g.transform, "content");
 			return c;
 		}

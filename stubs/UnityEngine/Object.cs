@@ -18,16 +18,10 @@ namespace UnityEngine
 			return an || bn ? an == bn : ReferenceEquals(a, b);
 		}
 		public static bool operator !=(Object a, Object b) => !(a == b);
-		public static implicit operator bool(Object o) => !(o is null) && !o.destroyed;
 		public override bool Equals(object o) => ReferenceEquals(this, o);
 		public override int GetHashCode() => base.GetHashCode();
-		public override string ToString() => name + " (" + GetType().Name + ")";
-		internal Object Copy() => (Object)MemberwiseClone();
 
-		public static Object Instantiate(Object original) => EngineHost.Instantiate(original, null);
-		public static Object Instantiate(Object original, Transform parent) => EngineHost.Instantiate(original, parent);
-		public static T Instantiate<T>(T original) where T : Object => (T)EngineHost.Instantiate(original, null);
-		public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)EngineHost.Instantiate(original, parent);
+		public static Object Instantiate(Object original) => EngineHost.Instantiate(original);
 		public static void Destroy(Object o) => EngineHost.Destroy(o);
 		public static void DontDestroyOnLoad(Object o)
 		{
@@ -46,7 +40,6 @@ namespace UnityEngine
 		internal bool active = true, isAsset, ddol;
 		public Transform transform { get; }
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name)
 		{
 			this.name = name;
@@ -55,26 +48,19 @@ namespace UnityEngine
 			transform = new RectTransform();
 			EngineHost.Attach(this, transform);
 		}
-		public GameObject gameObject => this;
 		public bool activeSelf => active;
 		public bool activeInHierarchy => !isAsset && !destroyed && active && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 		public void SetActive(bool value) => EngineHost.SetActive(this, value);
-		public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
-		public Component AddComponent(Type t) => EngineHost.AddComponent(this, t);
+		public T AddComponent<T>() where T : Component => (T)EngineHost.AddComponent(this, typeof(T));
 		public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
-		public Component GetComponent(Type t) => comps.FirstOrDefault(t.IsInstanceOfType);
-		public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
-		public T[] GetComponentsInChildren<T>(bool includeInactive = false)
+		internal Component GetComponent(Type t) => comps.FirstOrDefault(t.IsInstanceOfType);
+		// Depth first, skipping inactive objects.
+		public T GetComponentInChildren<T>()
 		{
-			var l = new List<T>();
-			Collect(this, includeInactive, l);
-			return l.ToArray();
-		}
-		static void Collect<T>(GameObject g, bool all, List<T> l)
-		{
-			if (!all && !g.active) return;
-			l.AddRange(g.comps.OfType<T>());
-			foreach (var c in g.transform.children) Collect(c.gameObject, all, l);
+			if (!active) return default;
+			var c = comps.OfType<T>().FirstOrDefault();
+			for (int i = 0; c == null && i < transform.children.Count; i++) c = transform.children[i].gameObject.GetComponentInChildren<T>();
+			return c;
 		}
 	}
 
@@ -86,9 +72,7 @@ namespace UnityEngine
 		public Transform transform => go.transform;
 		public override string name { get => go.name; set => go.name = value; }
 		public T GetComponent<T>() => go.GetComponent<T>();
-		public Component GetComponent(Type t) => go.GetComponent(t);
-		public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
-		public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
+		public T GetComponentInChildren<T>() => go.GetComponentInChildren<T>();
 	}
 
 	public class Behaviour : Component
@@ -100,20 +84,14 @@ namespace UnityEngine
 	public class MonoBehaviour : Behaviour
 	{
 		public Coroutine StartCoroutine(IEnumerator routine) => EngineHost.StartCoroutine(this, routine);
-		public void StopCoroutine(IEnumerator routine) => EngineHost.StopCoroutines(this, routine);
-		public void StopCoroutine(Coroutine routine) { if (routine != null && routine.owner == this) routine.done = true; }
-		public void StopAllCoroutines() => EngineHost.StopCoroutines(this, null);
+		public void StopCoroutine(IEnumerator routine) { foreach (var r in EngineHost.routines) if (r.owner == (object)this && r.root == routine) r.done = true; }
 		public void Invoke(string methodName, float time) => EngineHost.invokes.Add(new EngineHost.Inv { mb = this, m = methodName, due = Time.timeD + time });
 		public void CancelInvoke() => EngineHost.invokes.RemoveAll(i => i.mb == (object)this);
-		public void CancelInvoke(string methodName) => EngineHost.invokes.RemoveAll(i => i.mb == (object)this && i.m == methodName);
-		public bool IsInvoking() => EngineHost.invokes.Any(i => i.mb == (object)this);
-		public bool IsInvoking(string methodName) => EngineHost.invokes.Any(i => i.mb == (object)this && i.m == methodName);
 	}
 
-	public class YieldInstruction { }
-	public sealed class WaitForSeconds : YieldInstruction { internal float seconds; public WaitForSeconds(float seconds) { this.seconds = seconds; } }
-	public sealed class WaitForEndOfFrame : YieldInstruction { }
-	public sealed class Coroutine : YieldInstruction
+	public sealed class WaitForSeconds { internal float seconds; public WaitForSeconds(float seconds) { this.seconds = seconds; } }
+	public sealed class WaitForEndOfFrame { }
+	public sealed class Coroutine
 	{
 		internal MonoBehaviour owner;
 		internal IEnumerator root;
@@ -125,7 +103,5 @@ namespace UnityEngine
 		internal Coroutine sub;
 	}
 
-	[AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
 	[AttributeUsage(AttributeTargets.Field)] public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
 }

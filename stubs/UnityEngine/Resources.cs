@@ -17,33 +17,19 @@ namespace UnityEngine
 		static readonly Dictionary<string, Type> types = new Dictionary<string, Type>();
 		const BindingFlags Any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
-		public static Object Load(string path) => Load(path, typeof(Object));
-		public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
-		public static Object Load(string path, Type type)
+		public static Object Load(string path) => Load<GameObject>(path);
+		// A GameObject is the prefab in Resources/<path>.json; a TextAsset is the text of <path>.json or <path>.txt.
+		public static T Load<T>(string path) where T : Object
 		{
-			string key = type.Name + ":" + path;
-			if (cache.TryGetValue(key, out var o)) return o;
-			string b = Path.Combine(AppContext.BaseDirectory, "Resources", path), json = b + ".json", txt = b + ".txt";
-			if (type == typeof(TextAsset))
-				o = File.Exists(json) ? new TextAsset(File.ReadAllText(json)) : File.Exists(txt) ? new TextAsset(File.ReadAllText(txt)) : null;
-			else if (type == typeof(GameObject) || type == typeof(Object))
+			string key = typeof(T).Name + ":" + path, b = Path.Combine(AppContext.BaseDirectory, "Resources", path);
+			if (!cache.TryGetValue(key, out var o))
 			{
-				if (File.Exists(json))
-				{
-					string s = File.ReadAllText(json);
-					try
-					{
-						var j = JToken.Parse(s);
-						if (type == typeof(GameObject) || j is JObject jo && (jo["components"] != null || jo["children"] != null))
-							o = Build((JObject)j, Path.GetFileName(path));
-						else o = new TextAsset(s);
-					}
-					catch (Exception e) { Debug.LogError("Resources/" + path + ".json: " + e.Message); }
-				}
-				else if (type == typeof(Object) && File.Exists(txt)) o = new TextAsset(File.ReadAllText(txt));
+				string file = File.Exists(b + ".json") ? b + ".json" : typeof(T) == typeof(TextAsset) && File.Exists(b + ".txt") ? b + ".txt" : null;
+				if (file != null && typeof(T) == typeof(TextAsset)) o = new TextAsset(File.ReadAllText(file));
+				else if (file != null && typeof(T) == typeof(GameObject)) o = Build(JObject.Parse(File.ReadAllText(file)), Path.GetFileName(path));
+				cache[key] = o;
 			}
-			if (o != null) { if (!(o is GameObject)) o.name = Path.GetFileName(path); cache[key] = o; }
-			return o;
+			return o as T;
 		}
 
 		// A prefab template: objects outside the world, copied by Instantiate.
@@ -69,15 +55,12 @@ namespace UnityEngine
 			go.active = (bool?)j["active"] ?? true;
 			var t = go.transform;
 			if (j["position"] != null) t.localPosition = (Vector3)Conv(j["position"], typeof(Vector3), t.localPosition, null);
-			if (j["scale"] != null) t.localScale = (Vector3)Conv(j["scale"], typeof(Vector3), t.localScale, null);
-			if (j["rotation"] != null) t.localEulerAngles = (Vector3)Conv(j["rotation"], typeof(Vector3), Vector3.zero, null);
 			if (j["components"] is JObject cs)
 				foreach (var p in cs.Properties())
 				{
 					var ct = FindType(p.Name);
 					if (ct == null) { Debug.LogError("Prefab " + name + ": unknown component " + p.Name); continue; }
-					var c = go.AddComponent(ct);
-					if (p.Value is JObject f) todo.Add((c, f));
+					todo.Add((EngineHost.AddComponent(go, ct), (JObject)p.Value));
 				}
 			if (j["children"] is JArray ch)
 				foreach (var x in ch.OfType<JObject>()) Node(x, go.transform, "GameObject", todo);
@@ -97,7 +80,6 @@ namespace UnityEngine
 
 		static object Conv(JToken v, Type t, object cur, GameObject root)
 		{
-			if (v.Type == JTokenType.Null) return t.IsValueType ? Activator.CreateInstance(t) : null;
 			if (typeof(Object).IsAssignableFrom(t))
 			{
 				var s = (string)v;
@@ -107,7 +89,7 @@ namespace UnityEngine
 					if (tr == null) Debug.LogError("Prefab " + root.name + ": no object " + s);
 					return Cast(tr?.gameObject, t);
 				}
-				if (s.StartsWith("$")) return Cast(Load(s.Substring(1), t == typeof(TextAsset) ? t : typeof(GameObject)), t);
+				if (s.StartsWith("$")) return Cast(Load<GameObject>(s.Substring(1)), t);
 				return null;
 			}
 			if (t.IsArray)
@@ -130,14 +112,12 @@ namespace UnityEngine
 				var o = cur ?? Activator.CreateInstance(t);
 				var fs = t.GetFields(BindingFlags.Instance | BindingFlags.Public).OrderBy(f => f.MetadataToken).ToArray();
 				for (int i = 0; i < ja.Count && i < fs.Length; i++) fs[i].SetValue(o, ja[i].ToObject(fs[i].FieldType));
-				if (t == typeof(Color) && ja.Count == 3) t.GetField("a").SetValue(o, 1f);
 				return o;
 			}
 			if (v is JObject jo && t != typeof(string) && !t.IsPrimitive)
 			{
 				var o = cur ?? (t.IsValueType ? Activator.CreateInstance(t) : Activator.CreateInstance(t, true));
 				foreach (var p in jo.Properties()) SetMember(o, p.Name, p.Value, root);
-				if (t == typeof(Color) && jo["a"] == null) t.GetField("a").SetValue(o, 1f);
 				return o;
 			}
 			return v.ToObject(t, JsonUtility.serializer);
@@ -173,7 +153,7 @@ namespace UnityEngine
 
 	public static class JsonUtility
 	{
-		// Unity's rules: public fields and [SerializeField] ones, no properties, no [NonSerialized].
+		// Unity's rules: public fields, no properties, no [NonSerialized].
 		class Fields : DefaultContractResolver
 		{
 			protected override List<MemberInfo> GetSerializableMembers(Type t)
@@ -181,7 +161,7 @@ namespace UnityEngine
 				var l = new List<MemberInfo>();
 				for (var x = t; x != null && x != typeof(object); x = x.BaseType)
 					l.InsertRange(0, x.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-						.Where(f => (f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsDefined(typeof(NonSerializedAttribute))
+						.Where(f => f.IsPublic && !f.IsDefined(typeof(NonSerializedAttribute))
 							&& !typeof(Object).IsAssignableFrom(f.FieldType) && !typeof(Delegate).IsAssignableFrom(f.FieldType)));
 				return l;
 			}
@@ -219,13 +199,10 @@ namespace UnityEngine
 		public static void SetInt(string key, int value) { D[key] = value; Save(); }
 		public static void SetFloat(string key, float value) { D[key] = value; Save(); }
 		public static void SetString(string key, string value) { D[key] = value ?? ""; Save(); }
-		public static bool HasKey(string key) => D.ContainsKey(key);
-		public static void DeleteKey(string key) { D.Remove(key); Save(); }
-		public static void Save()
+		static void Save()
 		{
-			var d = D;
 			Directory.CreateDirectory(Path.GetDirectoryName(file));
-			File.WriteAllText(file, JsonConvert.SerializeObject(d, Formatting.Indented));
+			File.WriteAllText(file, JsonConvert.SerializeObject(data, Formatting.Indented));
 		}
 	}
 }

@@ -14,7 +14,7 @@ namespace UnityEngine
 		public Vector3 localScale = Vector3.one;
 
 		public Transform parent { get => _parent; set => SetParent(value, true); }
-		public Transform root => _parent == null ? this : _parent.root;
+		internal Transform root => _parent == null ? this : _parent.root;
 		public int childCount => children.Count;
 		public Transform GetChild(int index) => children[index];
 		public void SetParent(Transform p) => SetParent(p, true);
@@ -48,7 +48,6 @@ namespace UnityEngine
 		public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
 		public Vector3 localEulerAngles { get => localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
 		internal Vector3 lossyScale => _parent == null ? localScale : Mul(_parent.lossyScale, localScale);
-		public Vector3 forward => rotation * Vector3.forward;
 
 		internal virtual void CopyFrom(Transform s) { localPosition = s.localPosition; localRotation = s.localRotation; localScale = s.localScale; }
 	}
@@ -56,9 +55,9 @@ namespace UnityEngine
 	public sealed class RectTransform : Transform
 	{
 		public Vector2 anchorMin = new Vector2(0.5f, 0.5f), anchorMax = new Vector2(0.5f, 0.5f);
-		public Vector2 sizeDelta = new Vector2(100, 100), pivot = new Vector2(0.5f, 0.5f), anchoredPosition;
+		public Vector2 sizeDelta = new Vector2(100, 100), anchoredPosition;
 
-		// Roots are screen-sized; a child is its sizeDelta plus the anchored share of its parent's rect.
+		// Roots are screen-sized; a child is its sizeDelta plus the anchored share of its parent's rect; the pivot is the centre.
 		public Rect rect
 		{
 			get
@@ -70,13 +69,13 @@ namespace UnityEngine
 					w = sizeDelta.x + (anchorMax.x - anchorMin.x) * pr.width;
 					h = sizeDelta.y + (anchorMax.y - anchorMin.y) * pr.height;
 				}
-				return new Rect(-pivot.x * w, -pivot.y * h, w, h);
+				return new Rect(-w / 2, -h / 2, w, h);
 			}
 		}
 		internal override void CopyFrom(Transform s)
 		{
 			base.CopyFrom(s);
-			if (s is RectTransform r) { anchorMin = r.anchorMin; anchorMax = r.anchorMax; sizeDelta = r.sizeDelta; pivot = r.pivot; anchoredPosition = r.anchoredPosition; }
+			if (s is RectTransform r) { anchorMin = r.anchorMin; anchorMax = r.anchorMax; sizeDelta = r.sizeDelta; anchoredPosition = r.anchoredPosition; }
 		}
 	}
 }

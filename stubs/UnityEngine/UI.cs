@@ -12,8 +12,6 @@ namespace UnityEngine.Events
 	{
 		List<UnityAction> calls = new List<UnityAction>();
 		public void AddListener(UnityAction call) => calls.Add(call);
-		public void RemoveListener(UnityAction call) => calls.Remove(call);
-		public void RemoveAllListeners() => calls.Clear();
 		public void Invoke() { foreach (var c in calls.ToArray()) c(); }
 	}
 }
@@ -32,12 +30,11 @@ namespace UnityEngine.UI
 		Material _material;
 		[NonSerialized] List<UIVertex> _vertices;
 		public bool raycastTarget = true;
-		public virtual Color color { get => _color; set { _color = value; _vertices = null; } }
-		public virtual Material material { get => _material ??= new Material(); set => _material = value; }
+		public Color color { get => _color; set { _color = value; _vertices = null; } }
+		public Material material => _material ??= new Material();
 		public RectTransform rectTransform => (RectTransform)transform;
-		public List<UIVertex> vertices { get { if (_vertices == null) Rebuild(); return _vertices; } }
-		public virtual void SetVerticesDirty() => Rebuild();
-		public void Rebuild() { var l = new List<UIVertex>(); OnFillVBO(l); _vertices = l; }
+		// Rebuilt through OnFillVBO when first read after a change.
+		public List<UIVertex> vertices { get { if (_vertices == null) { _vertices = new List<UIVertex>(); OnFillVBO(_vertices); } return _vertices; } }
 		// Default geometry: one quad over the rect.
 		protected virtual void OnFillVBO(List<UIVertex> vbo)
 		{
@@ -51,7 +48,7 @@ namespace UnityEngine.UI
 	public class Text : Graphic
 	{
 		string _text = "";
-		public virtual string text { get => _text; set => _text = value ?? ""; }
+		public string text { get => _text; set => _text = value ?? ""; }
 	}
 
 	public class Image : Graphic
@@ -70,10 +67,11 @@ namespace UnityEngine.UI
 	public class Mask : MonoBehaviour { }
 	public class Shadow : MonoBehaviour { public Color effectColor = new Color(0, 0, 0, 0.5f); }
 
-	public class Selectable : MonoBehaviour
+	public class Button : MonoBehaviour
 	{
 		public bool interactable = true;
 		public Graphic targetGraphic;
+		public UnityEvent onClick = new UnityEvent();
 		// Unity's rule: the own flag and every CanvasGroup above.
 		public bool IsInteractable()
 		{
@@ -85,12 +83,6 @@ namespace UnityEngine.UI
 			}
 			return true;
 		}
-	}
-
-	public class Button : Selectable
-	{
-		[Serializable] public class ButtonClickedEvent : UnityEvent { }
-		public ButtonClickedEvent onClick = new ButtonClickedEvent();
 	}
 
 	public class ScrollRect : MonoBehaviour

@@ -43,11 +43,11 @@ namespace UnityEngine
 		}
 
 		// A request completes within the frame that first asks about it, so runs repeat.
-		public bool isDone { get { task.Wait(); return true; } }
+		internal bool isDone { get { task.Wait(); return true; } }
 		public string error { get { task.Wait(); return _error; } }
-		public byte[] bytes { get { task.Wait(); return _bytes ?? new byte[0]; } }
+		byte[] bytes { get { task.Wait(); return _bytes ?? new byte[0]; } }
 		public string text => Encoding.UTF8.GetString(bytes);
-		public Texture2D texture => error == null && bytes.Length > 0 ? new Texture2D(8, 8) : null;
+		public Texture2D texture => error == null && bytes.Length > 0 ? new Texture2D() : null;
 	}
 
 	public class WWWForm
