@@ -69,29 +69,8 @@ public static class GameScene
 		}
 		Btn(c, "start", "Start", free.buttonStartClicked);
 
-		PopupController popup = New("PopupController", null).AddComponent<PopupController>();
-		c = Container(popup, out popup.container);
-		popup.titleLabel = Label(c, "title", "");
-		popup.messageLabel = Label(c, "message", "");
-		popup.buttonContainer = New("buttons", c);
-
-		LoadingController loading = New("LoadingController", null).AddComponent<LoadingController>();
-		Label(Container(loading, out loading.container), "label", "Loading...");
-		loading.container.SetActive(true);
-
-		SettingsController settings = New("SettingsController", null).AddComponent<SettingsController>();
-		c = Container(settings, out settings.container);
-		Label(c, "title", "SETTINGS");
-		settings.qualityLabel = Label(c, "quality", "");
-		string[] qualities = { "Low", "Medium", "High" };
-		for (int i = 0; i < 3; i++) {
-			int q = i;
-			Btn(c, "quality" + qualities[i], qualities[i] + " Quality", () => settings.buttonQualityClicked(q));
-		}
-		settings.controlLabel = Label(c, "control", "");
-		Btn(c, "tilt", "Tilt", () => settings.buttonControlClicked(ControlMode.TILT));
-		Btn(c, "touch", "Touch", () => settings.buttonControlClicked(ControlMode.TOUCH));
-		Btn(c, "close", "Close", settings.buttonCloseClicked);
+		MainMenuScene.AddOverlays();
+		LoadingController.display();
 
 		MultiplayerUIController mp = New("MultiplayerUIController", null).AddComponent<MultiplayerUIController>();
 		mp.enabled = false;

@@ -172,7 +172,8 @@ public static class MainMenuScene
 		Btn(box, "CLOSE", share.buttonPictureCloseClicked);
 	}
 
-	static void AddOverlays()
+	// The popup, loading and settings screens, which both scenes hold.
+	public static void AddOverlays()
 	{
 		PopupController popup = Panel<PopupController>();
 		Transform box = popup.container.transform;
