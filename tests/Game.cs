@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using UnityEngine;
@@ -48,6 +49,21 @@ public static class Game
 		registered = true;
 		Capture(() => EngineHost.Boot("mainmenu"));
 		return prefs;
+	}
+
+	// The game's server stand-in on a port of its own, which the engine maps the game's host to.
+	public static HttpListener StartServer()
+	{
+		int port = new System.Random().Next(20000, 40000);
+		HttpListener server = GameServerHost.Start(port);
+		Environment.SetEnvironmentVariable("UNITY_HOST_MAP", "motoracing.example=127.0.0.1:" + port);
+		return server;
+	}
+
+	public static void StopServer(HttpListener server)
+	{
+		if (server.IsListening) server.Stop();
+		Environment.SetEnvironmentVariable("UNITY_HOST_MAP", null);
 	}
 
 	public static string Run(params string[] commands)

@@ -120,4 +120,29 @@ public class MenuTests
 		Assert.Contains("OpenURL market://", Game.Run("click RATE US"));
 		Assert.True(DataController.instance.offerRateCompleted);
 	}
+
+	[Fact]
+	public void TheServersFreeOffersShowOneIconAtATimeAndPayOnce()
+	{
+		var server = Game.StartServer();
+		try
+		{
+			Game.Start();
+			Game.Run("wait 1", "click CLOSE", "wait 1", "call Application.LoadLevel mainmenu", "wait 1", "click CLOSE", "wait 1");
+			int coins = DataController.instance.coins;
+			Assert.Contains("gameOfferCoinsLabel: 1,000", Game.Run("show"));
+			Assert.Contains("OpenURL market://details?id=com.example.othergame", Game.Run("click GAME OFFER"));
+			Assert.Equal(coins + 1000, DataController.instance.coins);
+
+			string shown = Game.Run("wait 1", "show");
+			Assert.DoesNotContain("GAME OFFER", shown);
+			Assert.Contains("rateIconCoinsLabel: 500", shown);
+			Game.Run("click RATE US", "wait 1");
+			Assert.Equal(coins + 1500, DataController.instance.coins);
+			Assert.True(DataController.instance.offerRateCompleted);
+			Assert.Contains("[button]: LIKE", Game.Run("show"));
+			Assert.Null(StoreController.instance.getOfferWithType(FreeOfferType.RATE));
+		}
+		finally { Game.StopServer(server); }
+	}
 }

@@ -5,21 +5,9 @@ using Xunit;
 
 public class MultiplayerTests : IDisposable
 {
-	readonly HttpListener server;
+	readonly HttpListener server = Game.StartServer();
 
-	// The game's server stand-in on a port of its own, which the engine maps the game's host to.
-	public MultiplayerTests()
-	{
-		int port = new System.Random().Next(20000, 40000);
-		server = GameServerHost.Start(port);
-		Environment.SetEnvironmentVariable("UNITY_HOST_MAP", "motoracing.example=127.0.0.1:" + port);
-	}
-
-	public void Dispose()
-	{
-		if (server.IsListening) server.Stop();
-		Environment.SetEnvironmentVariable("UNITY_HOST_MAP", null);
-	}
+	public void Dispose() { Game.StopServer(server); }
 
 	// A player with two bikes and the given coins, on the rooms screen.
 	static void OpenRooms(int coins)
