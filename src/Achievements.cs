@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 
-/// <summary>
-/// Achievements earned in a race wait in a queue until they can be sent to the game service.
-/// </summary>
+// Achievements earned in a race wait in a queue until they can be sent to the game service.
 public static class Achievements
 {
 	static readonly List<string> pending = new List<string>();
@@ -15,9 +13,7 @@ public static class Achievements
 		}
 	}
 
-	/// <summary>
-	/// Unlocks the queued achievements when signed in; otherwise they stay queued for a later call.
-	/// </summary>
+	// Without a sign-in the queue is kept for a later call.
 	public static void unlockPendingAchievements()
 	{
 		if (!GarnodorTools.PGS.IsSignedIn)

@@ -27,9 +27,7 @@ public class FreeOfferData
 	public string url;
 }
 
-/// <summary>
-/// Settings the game's server can change; the defaults hold until it answers.
-/// </summary>
+// Settings the game's server can change; the defaults hold until it answers.
 [Serializable]
 public class SyncedData
 {
@@ -46,9 +44,6 @@ public class SyncedData
 	public List<RoomType> rooms = new List<RoomType>();
 }
 
-/// <summary>
-/// The server's answer to a sync.
-/// </summary>
 [Serializable]
 public class SyncAnswer
 {
@@ -57,10 +52,8 @@ public class SyncAnswer
 	public SyncedData syncedData;
 }
 
-/// <summary>
-/// Lives on the app object that is kept across scenes: the car list, the choices for the next
-/// race and the synced settings.
-/// </summary>
+// Lives on the app object that is kept across scenes: the car list, the choices for the next
+// race and the synced settings.
 public class ApplicationController : MonoBehaviour
 {
 	[Serializable]
@@ -90,16 +83,11 @@ public class ApplicationController : MonoBehaviour
 		}
 	}
 
-	public List<CarData> cars = new List<CarData>();
+	public List<CarData> cars;
 	public SyncedData syncedData = new SyncedData();
 
 	void Awake()
 	{
-		if (_instance != null && _instance != this)
-		{
-			Destroy(gameObject);
-			return;
-		}
 		_instance = this;
 		DontDestroyOnLoad(gameObject);
 		loadCars();
@@ -123,9 +111,7 @@ public class ApplicationController : MonoBehaviour
 
 	void loadCars()
 	{
-		TextAsset text = Resources.Load<TextAsset>("cars");
-		CarList list = text != null ? JsonUtility.FromJson<CarList>(text.text) : null;
-		cars = list != null && list.cars != null ? list.cars : new List<CarData>();
+		cars = JsonUtility.FromJson<CarList>(Resources.Load<TextAsset>("cars").text).cars;
 		for (int i = 0; i < cars.Count; i++)
 		{
 			CarData car = cars[i];
@@ -138,16 +124,14 @@ public class ApplicationController : MonoBehaviour
 
 	static void setIndexes(GarageItem[] items)
 	{
-		for (int i = 0; items != null && i < items.Length; i++)
+		for (int i = 0; i < items.Length; i++)
 		{
 			items[i].index = i;
 		}
 	}
 
-	/// <summary>
-	/// Sends the player's id to the server and takes the settings it answers; on any failure the
-	/// current settings stay.
-	/// </summary>
+	// Sends the player's id to the server and takes the settings it answers; on a failure the
+	// current settings stay.
 	IEnumerator sync()
 	{
 		WWWForm form = new WWWForm();
@@ -162,19 +146,7 @@ public class ApplicationController : MonoBehaviour
 			Debug.Log("sync failed: " + www.error);
 			yield break;
 		}
-		SyncAnswer answer = null;
-		try
-		{
-			answer = JsonUtility.FromJson<SyncAnswer>(www.text);
-		}
-		catch (Exception e)
-		{
-			Debug.Log("sync answer unreadable: " + e.Message);
-		}
-		if (answer == null)
-		{
-			yield break;
-		}
+		SyncAnswer answer = JsonUtility.FromJson<SyncAnswer>(www.text);
 		if (answer.user_id != 0)
 		{
 			DataController.instance.user_id = answer.user_id;
@@ -188,14 +160,7 @@ public class ApplicationController : MonoBehaviour
 
 	public static CarData getCarWithModel(string model)
 	{
-		foreach (CarData car in instance.cars)
-		{
-			if (car.model == model)
-			{
-				return car;
-			}
-		}
-		return null;
+		return instance.cars.Find(car => car.model == model);
 	}
 
 	public static void cacheInterstitial()

@@ -2,10 +2,8 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>
-/// Something sold in the garage for one bike; index is its place in the bike's list and is the
-/// key of its purchase and selection in DataController.
-/// </summary>
+// Sold in the garage for one bike; index, its place in the bike's list, keys its purchase and
+// selection in DataController.
 [Serializable]
 public class GarageItem
 {

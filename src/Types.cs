@@ -30,9 +30,6 @@ public enum GarageTabType { Color, Decal, Tires, Upgrades }
 
 public enum FreeOfferType { RATE, FBLIKE, PLUSONE, APP, MAIL }
 
-/// <summary>
-/// One garage tab: its button, the picker it opens, the highlight and the tinted icon.
-/// </summary>
 [Serializable]
 public class GarageTab
 {

@@ -7,17 +7,12 @@ public static class Utilities
 {
 	static readonly Dictionary<string, Texture2D> imageCache = new Dictionary<string, Texture2D>();
 
-	/// <summary>
-	/// Whole seconds since 1970-01-01 UTC.
-	/// </summary>
+	// Unix seconds.
 	public static int currentTimestamp
 	{
-		get { return (int)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds; }
+		get { return (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds(); }
 	}
 
-	/// <summary>
-	/// Instantiates the prefab under parent with a zero local position and a unit scale.
-	/// </summary>
 	public static GameObject AddChild(GameObject parent, GameObject prefab)
 	{
 		GameObject go = UnityEngine.Object.Instantiate(prefab) as GameObject;
@@ -27,9 +22,7 @@ public static class Utilities
 		return go;
 	}
 
-	/// <summary>
-	/// Downloads the image once per url (kept in memory) and hands it to callback; null on error.
-	/// </summary>
+	// Downloads each image once (kept in memory); the callback gets null on an error.
 	public static void loadImageWithCache(string url, MonoBehaviour owner, Action<Texture2D> callback)
 	{
 		owner.StartCoroutine(loadImage(url, callback));

@@ -28,7 +28,13 @@ public class RaceModeTests
 		Assert.Equal(0, GameController.carController.transform.position.z);
 		Assert.Equal(0, GameController.selfScore);
 
-		Game.Run("click Pause", "click Home", "wait 0.5");
+		Game.Run("wait 2");
+		EngineHost.ApplicationPause(true);
+		Assert.True(PauseController.isOpen);
+		Assert.Equal(GameStatus.PAUSED, GameController.gameStatus);
+		EngineHost.ApplicationPause(false);
+
+		Game.Run("click Home", "wait 0.5");
 		Assert.Null(Object.FindObjectOfType<GameController>());
 		Assert.NotNull(Object.FindObjectOfType<MenuController>());
 	}

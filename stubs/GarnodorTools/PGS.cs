@@ -7,7 +7,7 @@ namespace GarnodorTools
 {
 	public static class PGS
 	{
-		public const string userId = "local-player";
+		const string userId = "local-player";
 
 		static readonly Dictionary<string, long> scores = new Dictionary<string, long>();
 		static readonly Dictionary<string, long> events = new Dictionary<string, long>();

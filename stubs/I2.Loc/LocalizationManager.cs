@@ -8,30 +8,19 @@ namespace I2.Loc
 	{
 		static Dictionary<string, string> terms;
 
-		// A term missing from the file comes back as the term itself.
-		public static string GetTermTranslation(string term, bool fixForRTL = false)
+		// Lines are "term=text"; a term missing from the file comes back as the term itself.
+		public static string GetTermTranslation(string term, bool fixForRTL)
 		{
-			if (terms == null)
-				Load();
+			if (terms == null) {
+				terms = new Dictionary<string, string>();
+				foreach (string line in Resources.Load<TextAsset>("Localization/terms").text.Split('\n')) {
+					int i = line.IndexOf('=');
+					if (i > 0)
+						terms[line.Substring(0, i)] = line.Substring(i + 1).TrimEnd('\r');
+				}
+			}
 			string text;
-			return term != null && terms.TryGetValue(term, out text) ? text : term;
-		}
-
-		// Lines are "term=text"; lines without '=' (blank, comments) are skipped.
-		static void Load()
-		{
-			terms = new Dictionary<string, string>();
-			TextAsset asset = Resources.Load<TextAsset>("Localization/terms");
-			if (asset == null) {
-				Debug.Log("Localization/terms not found");
-				return;
-			}
-			foreach (string raw in asset.text.Split('\n')) {
-				string line = raw.TrimEnd('\r');
-				int i = line.IndexOf('=');
-				if (i > 0 && !line.StartsWith("#"))
-					terms[line.Substring(0, i).Trim()] = line.Substring(i + 1);
-			}
+			return terms.TryGetValue(term, out text) ? text : term;
 		}
 	}
 }

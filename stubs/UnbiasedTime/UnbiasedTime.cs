@@ -3,11 +3,7 @@ using System;
 
 public class UnbiasedTime
 {
-	static UnbiasedTime instance;
-
-	public static UnbiasedTime Instance {
-		get { return instance ?? (instance = new UnbiasedTime()); }
-	}
+	public static readonly UnbiasedTime Instance = new UnbiasedTime();
 
 	public DateTime Now()
 	{

@@ -22,7 +22,7 @@ namespace UnityEngine
 		internal static readonly List<Inv> invokes = new List<Inv>();
 		internal static readonly List<Coroutine> routines = new List<Coroutine>();
 		static readonly List<Object> destroys = new List<Object>();
-		static readonly Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo>();
+		static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
 		internal static List<Component> deferred;   // set while a scene or a prefab copy is being built
 		internal static bool assetMode;             // set while a prefab template is read from Resources
 		internal static HashSet<KeyCode> keysDown = new HashSet<KeyCode>(), keysNext = new HashSet<KeyCode>();
@@ -53,7 +53,7 @@ namespace UnityEngine
 		{
 			CultureInfo.CurrentCulture = CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
 			deferred = null;
-			// OnDisable/OnDestroy run, so the old world leaves no handlers on static events.
+			// OnDisable runs, so the old world leaves no handlers on static events.
 			foreach (var go in objects.ToArray()) if (!go.destroyed && go.transform.parent == null) DestroyNow(go);
 			foreach (var go in objects) { go.destroyed = true; foreach (var c in go.comps) c.destroyed = true; }
 			objects.Clear(); comps.Clear(); routines.Clear(); invokes.Clear(); destroys.Clear();
@@ -82,7 +82,7 @@ namespace UnityEngine
 			foreach (var i in invokes.ToArray())
 			{
 				if (Time.timeD + 1e-6 < i.due || !invokes.Remove(i) || i.mb.destroyed) continue;
-				if (Method(i.mb.GetType(), i.m, 0) == null) Debug.LogError("Trying to Invoke method: " + i.mb.GetType().Name + "." + i.m + " couldn't be called.");
+				if (Method(i.mb.GetType(), i.m) == null) Debug.LogError("Trying to Invoke method: " + i.mb.GetType().Name + "." + i.m + " couldn't be called.");
 				else Call(i.mb, i.m);
 			}
 			foreach (var c in snap) if (c.on && c.started && !c.destroyed) Call(c, "LateUpdate");
@@ -107,6 +107,17 @@ namespace UnityEngine
 			for (int n = (int)Math.Ceiling(seconds / Step - 1e-3); n > 0; n--) Frame();
 		}
 
+		// The host sends the app to the background (true) or brings it back (false).
+		public static void ApplicationPause(bool paused)
+		{
+			foreach (var c in comps.ToArray())
+			{
+				var m = c.on && !c.destroyed ? c.GetType().GetMethod("OnApplicationPause", All & ~BindingFlags.DeclaredOnly) : null;
+				try { m?.Invoke(c, new object[] { paused }); }
+				catch (TargetInvocationException e) { LogException(e.InnerException ?? e); }
+			}
+		}
+
 		internal static void RequestLevel(string name) => pendingLevel = name;
 
 		static void LoadScene(string name)
@@ -127,22 +138,19 @@ namespace UnityEngine
 		}
 
 		// ---- lifecycle ----
-		static MethodInfo Method(Type t, string name, int args)
+		static MethodInfo Method(Type t, string name)
 		{
-			if (methods.TryGetValue((t, name, args), out var m)) return m;
+			if (methods.TryGetValue((t, name), out var m)) return m;
 			for (var x = t; m == null && x != null && x != typeof(MonoBehaviour) && x != typeof(Component); x = x.BaseType)
-				m = x.GetMethods(All).FirstOrDefault(k => k.Name == name && k.GetParameters().Length == args);
-			return methods[(t, name, args)] = m;
+				m = x.GetMethods(All).FirstOrDefault(k => k.Name == name && k.GetParameters().Length == 0);
+			return methods[(t, name)] = m;
 		}
 
-		static void Call(Component c, string name, params object[] args)
+		static void Call(Component c, string name)
 		{
-			var m = Method(c.GetType(), name, args.Length);
+			var m = Method(c.GetType(), name);
 			if (m == null) return;
-			try
-			{
-				if (m.Invoke(c, args) is IEnumerator e && c is MonoBehaviour mb) StartCoroutine(mb, e);
-			}
+			try { m.Invoke(c, null); }
 			catch (TargetInvocationException e) { LogException(e.InnerException ?? e); }
 			catch (Exception e) { LogException(e); }
 		}
@@ -173,7 +181,6 @@ namespace UnityEngine
 
 		internal static Component AddComponent(GameObject go, Type t)
 		{
-			if (typeof(Transform).IsAssignableFrom(t)) return go.transform;
 			var c = (Component)Activator.CreateInstance(t, true);
 			Attach(go, c);
 			return c;
@@ -209,16 +216,13 @@ namespace UnityEngine
 
 		internal static IEnumerable<Object> FindAll(Type t)
 		{
-			if (t == typeof(GameObject)) return objects.Where(g => g.activeInHierarchy).ToArray();
 			return comps.Where(c => !c.destroyed && t.IsInstanceOfType(c) && c.go.activeInHierarchy).ToArray();
 		}
 
 		// ---- destroy ----
 		internal static void Destroy(Object o)
 		{
-			if (o is null || o.destroyed) return;
-			if (o is GameObject || o is Component) destroys.Add(o);
-			else o.destroyed = true;
+			if (!(o is null) && !o.destroyed) destroys.Add(o);
 		}
 
 		internal static void DestroyNow(Object o)
@@ -227,9 +231,7 @@ namespace UnityEngine
 			var all = new List<GameObject>();
 			if (o is Component k)
 			{
-				if (k is Transform) return;
 				k.dying = true; Refresh(k);
-				if (k.awoken) Call(k, "OnDestroy");
 				k.destroyed = true; k.go.comps.Remove(k);
 			}
 			else
@@ -237,7 +239,6 @@ namespace UnityEngine
 				var go = (GameObject)o;
 				Collect(go, all);
 				foreach (var g in all) foreach (var c in g.comps.ToArray()) { c.dying = true; Refresh(c); }
-				foreach (var g in all) foreach (var c in g.comps.ToArray()) if (c.awoken) Call(c, "OnDestroy");
 				foreach (var g in all) { g.destroyed = true; foreach (var c in g.comps) c.destroyed = true; }
 				go.transform._parent?.children.Remove(go.transform);
 				go.transform._parent = null;

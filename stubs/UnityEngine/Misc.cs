@@ -14,7 +14,7 @@ namespace UnityEngine
 		public static float timeScale { get; set; } = 1;
 		public static float fixedDeltaTime { get; set; } = 0.02f;
 		// The clock goes on across boots, so a static timestamp kept from an earlier boot in the same process never lies ahead.
-		internal static void Reset() { deltaTime = 0; timeScale = 1; fixedDeltaTime = 0.02f; }
+		internal static void Reset() { deltaTime = 0; timeScale = 1; }
 		internal static void Advance()
 		{
 			frameCount++;

@@ -130,24 +130,14 @@ namespace UnityEngine
 			return t.IsInstanceOfType(o) ? o : null;
 		}
 
-		// Component types by simple name: the game's (global namespace) first, then UnityEngine, UnityEngine.UI.
+		// Component types by simple name: the game's (global namespace) first, then the engine's.
 		static Type FindType(string n)
 		{
-			if (types.TryGetValue(n, out var t)) return t;
-			var asms = new List<Assembly>();
-			void Add(Assembly a)
-			{
-				var an = a.GetName().Name;
-				if (asms.Contains(a) || an.StartsWith("System") || an.StartsWith("Microsoft") || an.StartsWith("Newtonsoft") || an.StartsWith("netstandard") || an.StartsWith("mscorlib")) return;
-				asms.Add(a);
-				foreach (var r in a.GetReferencedAssemblies()) try { Add(Assembly.Load(r)); } catch { }
-			}
-			foreach (var a in AppDomain.CurrentDomain.GetAssemblies()) if (!a.IsDynamic) Add(a);
-			var all = asms.SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(x => x != null).ToArray(); } })
-				.Where(x => x.Name == n && typeof(Component).IsAssignableFrom(x)).ToList();
-			t = all.FirstOrDefault(x => x.Namespace == null) ?? all.FirstOrDefault(x => x.Namespace == "UnityEngine")
-				?? all.FirstOrDefault(x => x.Namespace == "UnityEngine.UI") ?? all.FirstOrDefault();
-			return types[n] = t;
+			if (!types.TryGetValue(n, out var t))
+				types[n] = t = AppDomain.CurrentDomain.GetAssemblies()
+					.Where(a => a == typeof(Component).Assembly || a.GetReferencedAssemblies().Any(r => r.Name == typeof(Component).Assembly.GetName().Name))
+					.SelectMany(a => a.GetTypes()).Where(x => x.Name == n && typeof(Component).IsAssignableFrom(x)).OrderBy(x => x.Namespace != null).FirstOrDefault();
+			return t;
 		}
 	}
 
@@ -164,12 +154,6 @@ namespace UnityEngine
 						.Where(f => f.IsPublic && !f.IsDefined(typeof(NonSerializedAttribute))
 							&& !typeof(Object).IsAssignableFrom(f.FieldType) && !typeof(Delegate).IsAssignableFrom(f.FieldType)));
 				return l;
-			}
-			protected override JsonProperty CreateProperty(MemberInfo m, MemberSerialization s)
-			{
-				var p = base.CreateProperty(m, s);
-				p.Readable = p.Writable = true;
-				return p;
 			}
 		}
 		internal static readonly JsonSerializerSettings settings = new JsonSerializerSettings { ContractResolver = new Fields() };
