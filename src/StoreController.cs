@@ -75,7 +75,7 @@ public class StoreController : MonoBehaviour
 	public static void buttonBuyClicked()
 	{
 		MenuSoundController.instance.playFromPool(AudioType.UI_CLICK);
-		PopupController.display(I2.Loc.ScriptLocalization.warning, "Purchases are not available.");
+		PopupController.display(I2.Loc.ScriptLocalization.warning, I2.Loc.ScriptLocalization.purchasesunavailable);
 		PopupController.addButton(I2.Loc.ScriptLocalization.ok, null, PopupButtonColor.YELLOW);
 	}
 

@@ -113,6 +113,10 @@ public class MenuTests
 		Assert.True(InviteController.isOpen);
 		Game.Run("key Escape", "click STARTER PACK");
 		Assert.True(StarterPackController.isOpen);
+		int coins = DataController.instance.coins;
+		Assert.Contains("Purchases are not available.", Game.Run("click BUY", "show"));
+		Game.Run("click OK");
+		Assert.Equal(coins, DataController.instance.coins);
 		Game.Run("key Escape", "click BONUS GAME");
 		Assert.True(MiniGameController.isOpen);
 		Game.Run("key Escape");

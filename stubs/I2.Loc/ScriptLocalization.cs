@@ -41,6 +41,7 @@ namespace I2.Loc
 		public static string notenoughcoinsforroom => Get("notenoughcoinsforroom");
 		public static string notenoughcoinsforupgrade => Get("notenoughcoinsforupgrade");
 		public static string ok => Get("ok");
+		public static string purchasesunavailable => Get("purchasesunavailable");
 		public static string opponentrejected => Get("opponentrejected");
 		public static string pleaseconfirm => Get("pleaseconfirm");
 		public static string pleasewaitopponent => Get("pleasewaitopponent");
