@@ -149,4 +149,21 @@ public class MenuTests
 		}
 		finally { Game.StopServer(server); }
 	}
+
+	[Fact]
+	public void TheMenuForwardsToTheStoreRemindsOfANewVersionAndCountsFinishedMissions()
+	{
+		string prefs = Game.Start();
+		DataController.instance.currentMissionId = 4;
+		Game.Start(prefs);
+		Assert.Contains("missionsNotificationCount/count: 3", Game.Run("show"));
+
+		ApplicationController.shouldForwardToStore = true;
+		ApplicationController.instance.syncedData.newVersion = true;
+		Game.Run("call Application.LoadLevel mainmenu", "wait 1");
+		Assert.True(StoreController.isOpen);
+		Assert.False(DailyBonusController.isOpen);
+		Assert.False(ApplicationController.shouldForwardToStore);
+		Assert.Contains("A new version", Game.Run("show"));
+	}
 }
