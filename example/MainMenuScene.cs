@@ -38,6 +38,10 @@ public static class MainMenuScene
 		MakeButton(menu.likeIconGO, "LIKE", menu.buttonLikeClicked);
 		MakeButton(menu.plusOneIconGO, "+1", menu.buttonPlusOneClicked);
 		MakeButton(menu.gameOfferIconGO, "GAME OFFER", menu.buttonGameOfferClicked);
+		foreach (GameObject icon in new[] { menu.rateIconGO, menu.likeIconGO, menu.plusOneIconGO, menu.gameOfferIconGO })
+		{
+			icon.SetActive(false);
+		}
 		Under(menu.rateIconGO.transform, menu.rateIconCoinsGO);
 		Under(menu.rateIconCoinsGO.transform, menu.rateIconCoinsLabel.gameObject);
 		Under(menu.likeIconGO.transform, menu.likeIconCoinsGO);

@@ -102,11 +102,9 @@ public class ApplicationController : MonoBehaviour
 		{
 			selectedCar = data.lastSelectedCarModel;
 		}
-	}
-
-	void Start()
-	{
-		StartCoroutine(sync());
+		// A program start waits here for the server's answer, as a loading screen does, so that the
+		// first menu's Start reads the synced settings.
+		sync();
 	}
 
 	void loadCars()
@@ -132,19 +130,21 @@ public class ApplicationController : MonoBehaviour
 
 	// Sends the player's id to the server and takes the settings it answers; on a failure the
 	// current settings stay.
-	IEnumerator sync()
+	void sync()
 	{
 		WWWForm form = new WWWForm();
 		form.AddField("user_id", DataController.instance.user_id);
 		form.AddField("pass", DataController.instance.pass);
 		form.AddField("versionCode", Constants.versionCode);
 		WWW www = new WWW(Constants.urlSync, form);
-		yield return www;
+		while (!www.isDone)
+		{
+		}
 
 		if (!string.IsNullOrEmpty(www.error))
 		{
 			Debug.Log("sync failed: " + www.error);
-			yield break;
+			return;
 		}
 		SyncAnswer answer = JsonUtility.FromJson<SyncAnswer>(www.text);
 		if (answer.user_id != 0)

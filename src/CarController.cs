@@ -214,8 +214,15 @@ public class CarController : MonoBehaviour
 
 		if (ApplicationController.gameType == GameType.MULTIPLAYER && GameController.isRecording && GameController.multiplayerGameTime >= nextSampleTime) {
 			nextSampleTime = GameController.multiplayerGameTime + 0.1f;
-			GameController.multiplayerDataCar.AddRange (new float[] { GameController.multiplayerGameTime, pos.x, pos.z, currentSpeed });
+			recordSample ();
 		}
+	}
+
+	// Adds where the bike is now to the recorded race; the finish adds the point where the line was crossed.
+	public void recordSample ()
+	{
+		if (GameController.isRecording)
+			GameController.multiplayerDataCar.AddRange (new float[] { GameController.multiplayerGameTime, transform.position.x, transform.position.z, currentSpeed });
 	}
 
 	// The opponent rides a saved race: samples of (time, x, z, speed), interpolated at the race clock.

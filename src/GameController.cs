@@ -677,11 +677,13 @@ public class GameController : MonoBehaviour
 						isMissionFinished = true;
 						MenuSoundController.instance.playFromPool (AudioType.AUDIENCE_WIN);
 						GarnodorTools.Analytics.LogEvent ("GameOver", "mission" + mission.id, "Finished");
+						prepareFinalValues ();
 						GameOverController.instance.displayGameOverScreen (true);
 					}
 					else if (status == MissionsController.MissionStatus.Failed) {
 						isMissionFinished = true;
-						GameOverController.instance.displayGameOverScreen (false);
+						prepareFinalValues ();
+						displayGameOver ();
 						GarnodorTools.Analytics.LogEvent ("GameOver", "mission" + mission.id, "Failed");
 					}
 				}

@@ -189,10 +189,11 @@ public class GameOverController : MonoBehaviour {
 
 		DataController.instance.highscoreForMaxDistance = GameController.getFinalDistance();
 		
-		// A completed mission pays its fixed prize instead of the run's coins. This must come
-		// before addCoins, and after prepareValues has already added XP from the run's coins.
-		if (ApplicationController.gameType == GameType.MISSIONS && missionCompleted && mission != null) {
-		    totalCoins = mission.prizeCoin;
+		// A completed mission pays the fixed prize of the mission just finished (the current one is
+		// already the next) instead of the run's coins. This must come before addCoins, and after
+		// prepareValues has already added XP from the run's coins.
+		if (ApplicationController.gameType == GameType.MISSIONS && missionCompleted) {
+		    totalCoins = MissionsController.instance.GetMissionById(DataController.instance.currentMissionId - 1).prizeCoin;
 		}
 		
 		DataController.instance.addCoins(totalCoins, DataController.CoinTransactionType.SINGLEPLAYER);
@@ -222,7 +223,7 @@ public class GameOverController : MonoBehaviour {
 		newHighScore.enabled = false;
 
 		bool newHighScoreCheck = false;
-		if (ApplicationController.gameType == GameType.FREE_RIDE || ApplicationController.gameType == GameType.MISSIONS) {
+		if (ApplicationController.gameType == GameType.RACE || ApplicationController.gameType == GameType.FREE_RIDE || ApplicationController.gameType == GameType.MISSIONS) {
 			if (ApplicationController.laneType == LaneType.FOURLANES) {
 				if (GarnodorTools.PGS.IsSignedIn) {
 					GarnodorTools.PGS.SubmitScore("LEADERBOARD_ID_ONE_WAY", (long) GameController.getFinalScore(), string.Empty);
@@ -402,9 +403,10 @@ public class GameOverController : MonoBehaviour {
 			// Missions mode runs the total count-up with no end-time check; Lerp clamps t to 1, so
 			// the label stays on the full total afterwards.
 			totalCoinsLabelMission.text = "+" + Mathf.Lerp(0, totalCoins, (Time.time - coinAnimationStartTime) / 1.3f).ToString("0");
-		} else if (Time.time > coinAnimationStartTime && Time.time < coinAnimationEndTime) {
+		} else if (Time.time > coinAnimationStartTime && Time.time < coinAnimationEndTime + Time.deltaTime) {
 			// Each row counts up over 0.5 s, starting 0.2 s after the previous row. The last row
-			// starts at 0.8 s and finishes at 1.3 s, matching coinAnimationEndTime.
+			// starts at 0.8 s and finishes at 1.3 s, matching coinAnimationEndTime; the first frame
+			// past that end sets every label to its exact amount.
 			scoreCoinsLabel.text = "+" + Mathf.Lerp(0, scoreCoins, (Time.time - coinAnimationStartTime) / 0.5f).ToString("0");
 			distanceCoinsLabel.text = "+" + Mathf.Lerp(0, distanceCoins, (Time.time - coinAnimationStartTime - 0.2f) / 0.5f).ToString("0");
 			nearpassCoinsLabel.text = "+" + Mathf.Lerp(0, nearpassCoins, (Time.time - coinAnimationStartTime - 0.4f) / 0.5f).ToString("0");
@@ -440,7 +442,7 @@ public class GameOverController : MonoBehaviour {
 
 		// In these modes XP is the run's XP plus the coins earned. Multiplayer gives XP only on a
 		// win.
-		if (ApplicationController.gameType == GameType.FREE_RIDE || ApplicationController.gameType == GameType.MISSIONS || ApplicationController.gameType == GameType.TIME_ATTACK) {
+		if (ApplicationController.gameType == GameType.RACE || ApplicationController.gameType == GameType.FREE_RIDE || ApplicationController.gameType == GameType.MISSIONS || ApplicationController.gameType == GameType.TIME_ATTACK) {
 			earnedXP = GameController.getFinalXP();
 			earnedXP += totalCoins;
 		} else if (ApplicationController.gameType == GameType.MULTIPLAYER) {
@@ -465,8 +467,14 @@ public class GameOverController : MonoBehaviour {
 	}
 
 	private void mediationRewardedComplete(string reward) {
+		// Only the results screen's own ad doubles its reward, not the continue screen's.
+		if (!isOpen) {
+			return;
+		}
+
 		if (ApplicationController.gameType == GameType.MISSIONS) {
-			MissionsController.Mission mission = MissionsController.instance.GetCurrentMission();
+			// The prize of the mission just finished; the current one is already the next.
+			MissionsController.Mission mission = MissionsController.instance.GetMissionById(DataController.instance.currentMissionId - 1);
 			
 			// Missions: the label shows double the prize, but only one more prize is granted here,
 			// because the first prize was already added when the screen opened.

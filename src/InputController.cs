@@ -34,6 +34,24 @@ public class InputController : MonoBehaviour
 
 	static float touchSteer;
 
+	// The 3-2-1 countdown runs on real time: a pause taken during it would not hold the race.
+	bool isCountingDown;
+
+	void OnEnable ()
+	{
+		InGameController.screenTimerBegan += countdownBegan;
+		InGameController.screenTimerEnded += countdownEnded;
+	}
+
+	void OnDisable ()
+	{
+		InGameController.screenTimerBegan -= countdownBegan;
+		InGameController.screenTimerEnded -= countdownEnded;
+	}
+
+	void countdownBegan () { isCountingDown = true; }
+	void countdownEnded () { isCountingDown = false; }
+
 	// Steering, -1 (left) to 1 (right): the phone's sideways tilt, or the touched side of the screen.
 	public static float steer {
 		get { return Mathf.Clamp (DataController.instance.controlMode == ControlMode.TILT ? Input.acceleration.x : touchSteer, -1f, 1f); }
@@ -65,7 +83,12 @@ public class InputController : MonoBehaviour
 
 	public void nitroDown () { raise (nitroPressed); }
 	public void nitroUp () { raise (nitroReleased); }
-	public void pauseClicked () { raise (pausePressed); }
+	public void pauseClicked ()
+	{
+		// As GameController.OnApplicationPause, no pause while the continue screen is open.
+		if (!isCountingDown && !ExtraLifeUIController.isOpen)
+			raise (pausePressed);
+	}
 	public void resumeClicked () { raise (resumePressed); }
 	public void settingsClicked () { raise (settingsPressed); }
 	public void restartClicked () { raise (restartPressed); }

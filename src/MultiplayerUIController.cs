@@ -52,6 +52,7 @@ public class MultiplayerUIController : MonoBehaviour
 			DataController.instance.addCoins (pot, DataController.CoinTransactionType.MULTIPLAYERWIN);
 			SoundController.instance.playFromPool (AudioType.AUDIENCE_WIN);
 		}
+		GameController.carController.recordSample ();
 		MultiplayerConnection.Instance.SaveGame (null, null, isWin, true);
 	}
 

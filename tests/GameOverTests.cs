@@ -3,7 +3,6 @@ using Xunit;
 
 public class GameOverTests
 {
-	// The count-up stops a frame before its end, so a label may show a little less than its total.
 	static int Shown(string shown, string label)
 	{
 		int at = shown.IndexOf(label) + label.Length;
@@ -32,16 +31,25 @@ public class GameOverTests
 		Assert.Equal(DataController.instance.level - DataController.instance.playerLevel, GameOverController.instance.levelProgress.fillAmount);
 
 		string shown = Game.Run("wait 2", "show");
-		Assert.InRange(Shown(shown, "standardEnd/totalCoins: +"), total * 0.9f, total);
+		Assert.Equal(total, Shown(shown, "standardEnd/totalCoins: +"));
 		Assert.Contains("newHighScore: NEW HIGH SCORE!", shown);
 		Game.Run("click Watch & Earn", "wait 2");
 		Assert.Equal(coins + 2 * total, DataController.instance.coins);
-		Assert.InRange(Shown(Game.Run("show"), "standardEnd/totalCoins: +"), total * 1.8f, 2 * total);
+		Assert.Equal(2 * total, Shown(Game.Run("show"), "standardEnd/totalCoins: +"));
 		Assert.False(GameOverController.instance.watchAndEarnButtonGO.activeSelf);
 
 		Game.Run("click Restart", "wait 0.1");
 		Assert.False(GameOverController.isOpen);
 		Assert.Equal(GameStatus.STARTING, GameController.gameStatus);
 		Assert.Equal(60, GameController.timeAttackLeftTime);
+
+		// The continue screen's ad pays nothing: the doubling belongs to the results screen.
+		coins = DataController.instance.coins;
+		Game.Until(() => GameController.gameStatus == GameStatus.INGAME, 3);
+		Game.Run("call InputController.gasDown", "wait 3", "tilt 0.4", "wait 0.5", "tilt 0");
+		Game.Until(() => ExtraLifeUIController.isOpen);
+		Game.Run("click Watch Ad", "wait 1");
+		Assert.Equal(CarStatus.NORMAL, GameController.carController.carStatus);
+		Assert.Equal(coins, DataController.instance.coins);
 	}
 }

@@ -126,13 +126,14 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void TheServersFreeOffersShowOneIconAtATimeAndPayOnce()
+	public void TheServersPromotionShowsOnTheFirstMenuAndItsFreeOffersShowOneIconAtATimeAndPayOnce()
 	{
 		var server = Game.StartServer();
 		try
 		{
 			Game.Start();
-			Game.Run("wait 1", "click CLOSE", "wait 1", "call Application.LoadLevel mainmenu", "wait 1", "click CLOSE", "wait 1");
+			Assert.Contains("PromotionController/container/title: Our New Game", Game.Run("wait 1", "show"));
+			Game.Run("click CLOSE", "wait 1", "click CLOSE", "wait 1");
 			int coins = DataController.instance.coins;
 			Assert.Contains("gameOfferCoinsLabel: 1,000", Game.Run("show"));
 			Assert.Contains("OpenURL market://details?id=com.example.othergame", Game.Run("click GAME OFFER"));
@@ -164,6 +165,8 @@ public class MenuTests
 		Assert.True(StoreController.isOpen);
 		Assert.False(DailyBonusController.isOpen);
 		Assert.False(ApplicationController.shouldForwardToStore);
-		Assert.Contains("A new version", Game.Run("show"));
+		string shown = Game.Run("show");
+		Assert.Contains("A new version", shown);
+		Assert.DoesNotContain("[button]: +1", shown);
 	}
 }

@@ -62,11 +62,28 @@ public class MissionTests
 		Assert.Equal(coins + 100, DataController.instance.coins);
 		Assert.Contains("missionStatus: 1. Mission Completed", shown);
 		Assert.Contains("totalCoins: +100", shown);
+		Assert.True(GameController.getFinalDistance() >= 1);
+		Assert.Equal(GameController.getFinalDistance(), DataController.instance.highscoreForMaxDistance);
 
 		Game.Run("click nextMissionBar/buttonPlay", "wait 1");
 		Assert.Equal(2, MissionsController.instance.GetCurrentMission().id);
 		Assert.Equal(GameStatus.STARTING, GameController.gameStatus);
 		Assert.Contains("missionBar/title: Make 4 near passes at high speed", Game.Run("wait 0.5", "show"));
+	}
+
+	[Fact]
+	public void TheLastMissionPaysItsOwnPrizeAndTheAdDoublesIt()
+	{
+		Game.Start(Prefs(100));
+		OpenMissions();
+		Game.Run("click PLAY", "wait 1", "call TutorialController.buttonCloseClicked");
+		int coins = DataController.instance.coins;
+		Game.Until(() => GameOverController.isOpen, 500);
+		Assert.Equal(101, DataController.instance.currentMissionId);
+		Assert.Equal(coins + 25000, DataController.instance.coins);
+		Game.Run("click Watch & Earn x2", "wait 2");
+		Assert.Equal(coins + 50000, DataController.instance.coins);
+		Assert.Contains("awardPanel/totalCoins: +50000", Game.Run("show"));
 	}
 
 	[Fact]
@@ -80,5 +97,8 @@ public class MissionTests
 		Assert.True(GameOverController.isOpen);
 		Assert.Contains("missionStatus: Mission Failed", Game.Run("show"));
 		Assert.Equal(6, DataController.instance.currentMissionId);
+		Assert.Equal(GameStatus.GAMEOVER, GameController.gameStatus);
+		Assert.Equal(GameController.carController.getDistance(), GameController.getFinalDistance());
+		Assert.True(GameController.getFinalDistance() > 0);
 	}
 }

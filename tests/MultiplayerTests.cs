@@ -55,6 +55,18 @@ public class MultiplayerTests : IDisposable
 	}
 
 	[Fact]
+	public void ASlowerRiderLosesToAFasterPlayersSavedRace()
+	{
+		OpenRooms(3000);
+		RideToTheEnd();
+		OpenRooms(3000);
+		Game.Run("click Rookie", "wait 8", "call InputController.gasDown");
+		Game.Until(() => GameController.gameStatus == GameStatus.GAMEOVER);
+		Assert.Contains("result: YOU LOSE", Game.Run("show"));
+		Assert.Equal(7500, DataController.instance.coins);
+	}
+
+	[Fact]
 	public void ARematchRightAfterTheEndStartsAnotherRace()
 	{
 		OpenRooms(3000);

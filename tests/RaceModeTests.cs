@@ -40,6 +40,18 @@ public class RaceModeTests
 	}
 
 	[Fact]
+	public void ThePauseButtonWaitsForTheCountdownToEnd()
+	{
+		Game.Start();
+		Game.Race("buttonOneWayClicked");
+		Game.Run("call TutorialController.buttonCloseClicked", "wait 0.2", "click Pause");
+		Assert.False(PauseController.isOpen);
+		Game.Until(() => GameController.gameStatus == GameStatus.INGAME, 3);
+		Game.Run("click Pause");
+		Assert.True(PauseController.isOpen);
+	}
+
+	[Fact]
 	public void TheOncomingLaneOfATwoWayRoadRunsTheWrongLaneTimer()
 	{
 		Game.Start();

@@ -64,10 +64,14 @@ public class RaceTests
 		Game.Start();
 		DataController.instance.tickets = 1;
 		Game.Ride("buttonOneWayClicked");
-		Game.Run("call InputController.gasDown", "wait 3", "tilt 0.4", "wait 0.5", "tilt 0");
+		Game.Run("call InputController.gasDown");
+		Game.Until(() => GameController.selfScore > 0);
+		Game.Run("tilt 0.4", "wait 0.5", "tilt 0");
 		string shown = Game.Until(() => ExtraLifeUIController.isOpen) + Game.Run("show");
 		Assert.Equal(CarStatus.CRASHED, GameController.carController.carStatus);
 		Assert.Contains("[button]: Use Ticket", shown);
+		Game.Run("click Pause");
+		Assert.False(PauseController.isOpen);
 
 		Game.Run("call ExtraLifeUIController.buttonTicketClicked", "wait 0.5");
 		Assert.False(ExtraLifeUIController.isOpen);
@@ -75,6 +79,7 @@ public class RaceTests
 		Assert.Equal(CarStatus.NORMAL, GameController.carController.carStatus);
 
 		int coins = DataController.instance.coins;
+		float level = DataController.instance.level;
 		Game.Run("wait 2.5");
 		Game.Until(() => GameController.carController.carStatus == CarStatus.CRASHED);
 		Assert.False(ExtraLifeUIController.isOpen);
@@ -83,6 +88,9 @@ public class RaceTests
 		Assert.Contains("scoreRow/points: " + GameController.getFinalScore().ToString("N0"), shown);
 		Assert.Contains("distanceRow/points: " + GameController.getFinalDistance().ToString("0.0") + " KM", shown);
 		Assert.False(GameOverController.instance.wrongLaneRowGO.activeSelf);
+		Assert.True(GameController.getFinalScore() > 0, shown);
+		Assert.Equal((int)GameController.getFinalScore(), DataController.instance.highscoreForOneWay);
+		Assert.True(DataController.instance.level > level);
 	}
 
 	[Fact]

@@ -43,7 +43,7 @@ namespace UnityEngine
 		}
 
 		// A request completes within the frame that first asks about it, so runs repeat.
-		internal bool isDone { get { task.Wait(); return true; } }
+		public bool isDone { get { task.Wait(); return true; } }
 		public string error { get { task.Wait(); return _error; } }
 		byte[] bytes { get { task.Wait(); return _bytes ?? new byte[0]; } }
 		public string text => Encoding.UTF8.GetString(bytes);
