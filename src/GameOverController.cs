@@ -135,21 +135,23 @@ public class GameOverController : MonoBehaviour {
 		ShowWatchAndLern(true);
 
 		MissionsController.Mission mission = MissionsController.instance.GetCurrentMission();
+		// Past the last mission there is no current one; its number still comes from the saved id.
+		int missionId = mission != null ? mission.id : DataController.instance.currentMissionId;
 		
-		if (ApplicationController.gameType == GameType.MISSIONS && mission != null) {
+		if (ApplicationController.gameType == GameType.MISSIONS && (mission != null || missionCompleted)) {
 			if (missionCompleted) {
 				GameController.ResetCar();
 				iconCompletedGO.SetActive(true);
 				iconFailedGO.SetActive(false);
 				
-				// The status shows mission.id - 1 because the current mission is already the next
+				// The status shows missionId - 1 because the current mission is already the next
 				// one once a mission is completed.
-				labelCurrentMissionStatus.text = (mission.id - 1).ToString() + ". " + I2.Loc.ScriptLocalization.missioncompleted;
+				labelCurrentMissionStatus.text = (missionId - 1).ToString() + ". " + I2.Loc.ScriptLocalization.missioncompleted;
 				labelCurrentMissionStatus.color = new Color32(83, 196, 86, 255);
 
 				// The next-mission bar appears only while a mission with this id exists in the
-				// list.
-				if (mission.id <= MissionsController.instance.GetNumMissions()) {
+				// list, so it stays hidden after the last mission.
+				if (missionId <= MissionsController.instance.GetNumMissions()) {
 					nextMissionBarGO.SetActive(true);
 					// AddListener is called each time the screen opens, and earlier listeners are
 					// not removed here, so repeated displays stack calls on the same button.

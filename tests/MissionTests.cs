@@ -76,14 +76,22 @@ public class MissionTests
 	{
 		Game.Start(Prefs(100));
 		OpenMissions();
-		Game.Run("click PLAY", "wait 1", "call TutorialController.buttonCloseClicked");
+		Game.Run("click PLAY", "wait 1", "call TutorialController.buttonCloseClicked", "wait 3", "call InputController.gasDown");
 		int coins = DataController.instance.coins;
 		Game.Until(() => GameOverController.isOpen, 500);
 		Assert.Equal(101, DataController.instance.currentMissionId);
 		Assert.Equal(coins + 25000, DataController.instance.coins);
 		Game.Run("click Watch & Earn x2", "wait 2");
 		Assert.Equal(coins + 50000, DataController.instance.coins);
-		Assert.Contains("awardPanel/totalCoins: +50000", Game.Run("show"));
+		string shown = Game.Run("show");
+		Assert.Contains("awardPanel/totalCoins: +50000", shown);
+		Assert.Contains("missionStatus: 100. Mission Completed", shown);
+		Assert.DoesNotContain("[button]: Retry", shown);
+		Assert.True(GameOverController.instance.iconCompletedGO.activeSelf);
+		// A hit behind the results would open the continue screen and pay the run again.
+		Game.Run("tilt 0.4", "wait 0.5", "tilt 0", "wait 20");
+		Assert.False(ExtraLifeUIController.isOpen);
+		Assert.Equal(coins + 50000, DataController.instance.coins);
 	}
 
 	[Fact]
