@@ -44,6 +44,9 @@ public class TrafficController : MonoBehaviour
 				cars.RemoveAt (i);
 			}
 		}
+		// The traffic drove off past the band while the bike stood still: spawning starts again at its near end.
+		if (lastSpawnZ > playerZ + spawnAhead + 400)
+			lastSpawnZ = playerZ;
 		while (cars.Count < maxAICount) {
 			lastSpawnZ = Mathf.Max (lastSpawnZ + Random.Range (20f, 60f), playerZ + (isFirstFill ? 60 : spawnAhead));
 			spawn (lastSpawnZ);

@@ -34,6 +34,16 @@ public class RaceTests
 	}
 
 	[Fact]
+	public void AfterStandingStillTheTrafficIsBackAheadOnceTheBikeRides()
+	{
+		Game.Start();
+		Game.Ride("buttonOneWayClicked");
+		Game.Run("wait 50", "call InputController.gasDown", "wait 5");
+		float z = GameController.carController.transform.position.z;
+		Assert.Contains(Object.FindObjectsOfType<AIController>(), car => car.aiTransform.position.z > z && car.aiTransform.position.z < z + 600);
+	}
+
+	[Fact]
 	public void NitroSpeedsUpAndRunsOutAndTheBrakeSlowsDown()
 	{
 		Game.Start();
