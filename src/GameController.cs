@@ -448,9 +448,10 @@ public class GameController : MonoBehaviour
 		gameStatus = GameStatus.INGAME;
 		// Restores the slow-motion time scale if slow motion was active when the countdown began.
 		Time.timeScale = isSlowMotionActive ? 0.25f : 1;
-		// A countdown that follows a pause resumes the race. Any other countdown is a fresh start,
-		// and only a fresh start resets the time-attack clock.
-		if (prevGameStatus == GameStatus.PAUSED) {
+		// A countdown that follows a pause or a tutorial shown mid-race resumes the race. Only a
+		// countdown from STARTING is a fresh start, and only a fresh start resets the time-attack
+		// clock.
+		if (prevGameStatus != GameStatus.STARTING) {
 			if (gameResumed != null)
 				gameResumed.Invoke ();
 		}
@@ -545,6 +546,7 @@ public class GameController : MonoBehaviour
 		watchContinueCount = 0;
 		multiplayerSelfFinishTime = 0;
 		multiplayerOpponentFinishTime = 0;
+		rematchEnumerator = null;
 		InGameController.stopTimeAttackTimerAnimation ();
 
 		ApplicationController.cacheInterstitial ();
@@ -737,7 +739,7 @@ public class GameController : MonoBehaviour
 			if (slowmotionTimeLeft < slowmotionTotalTime) {
 				// Slow motion refills at 0.05 seconds per second, so an empty 1.5-second meter
 				// takes about 30 seconds to fill.
-				slowmotionTimeLeft += Mathf.Min (slowmotionTotalTime, Time.deltaTime * 0.05f);
+				slowmotionTimeLeft = Mathf.Min (slowmotionTotalTime, slowmotionTimeLeft + Time.deltaTime * 0.05f);
 			}
 		}
 

@@ -448,7 +448,8 @@ public class GameOverController : MonoBehaviour {
 			earnedXP = GameController.getFinalXP();
 			earnedXP += totalCoins;
 		} else if (ApplicationController.gameType == GameType.MULTIPLAYER) {
-			// On a multiplayer loss earnedXP is not reset here and keeps its earlier value.
+			// A multiplayer loss earns no XP.
+			earnedXP = 0;
 			if (MultiplayerUIController.isWin) {
 				earnedXP = GameController.getFinalXP();
 			}

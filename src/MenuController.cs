@@ -698,6 +698,12 @@ public class MenuController : MonoBehaviour
 
     public void buttonMissionsClicked()
     {
+        // As in buttonPlaynowClicked, a logo animation still running ignores the click.
+        if (playNowAnimationEnumerator != null)
+        {
+            return;
+        }
+
         ApplicationController.gameType = GameType.MISSIONS;
         MenuSoundController.instance.playFromPool(AudioType.UI_CLICK);
         garageCameraController.setCameraType(CameraType.GARAGE);

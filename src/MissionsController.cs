@@ -122,7 +122,7 @@ public class MissionsController : MonoBehaviour
 			new Mission(83, MissionType.Mission3, "Yüksek hızda 8 adet otobüse yakın geçiş yap", "8:8", 4500, 0, false),
 			new Mission(84, MissionType.Mission5, "7 dk boyunca araç sür", "1:7", 4500, 0, false),
 			new Mission(85, MissionType.Mission6, "Ters şeritte toplamda 35 saniye araç sür", "6:35", 4500, 0, false),
-			new Mission(86, MissionType.Mission9, "Nitro kullanmadan 5 dk içinde 50000 skor yap", "2:5;0:60000;3:1", 5000, 0, false),
+			new Mission(86, MissionType.Mission9, "Nitro kullanmadan 5 dk içinde 60000 skor yap", "2:5;0:60000;3:1", 5000, 0, false),
 			new Mission(87, MissionType.Mission7, "Yüksek hızda 7 adet polis aracına yakın geçiş yap", "9:7", 5000, 0, false),
 			new Mission(88, MissionType.Mission8, "Yüksek hızda frene basmadan 4 dk içinde 50 adet araca yakın geçiş yap", "2:4;7:50;4:1", 5000, 0, false),
 			new Mission(89, MissionType.Mission4, "60000 yüksek skor yap", "0:60000", 5000, 0, false),

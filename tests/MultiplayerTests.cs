@@ -77,6 +77,13 @@ public class MultiplayerTests : IDisposable
 		Assert.True(GameController.instance.waitingOpponentGO.activeSelf);
 		Game.Until(() => GameController.gameStatus == GameStatus.STARTING, 10);
 		Assert.Equal(coins - 500, DataController.instance.coins);
+
+		// After the rematch race the opponent can offer one in turn.
+		ApplicationController.instance.syncedData.rematchPercent = 100;
+		Game.Run("wait 3", "call InputController.gasDown");
+		Game.Until(() => GameController.gameStatus == GameStatus.GAMEOVER);
+		Game.Until(() => PopupController.isOpen, 40);
+		Assert.Contains("wants a rematch", Game.Run("show"));
 	}
 
 	[Fact]

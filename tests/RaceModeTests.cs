@@ -93,6 +93,20 @@ public class RaceModeTests
 	}
 
 	[Fact]
+	public void TheHighSpeedTutorialMidRaceKeepsTheTimeAttackClock()
+	{
+		string prefs = Game.Start();
+		DataController.instance.shouldDisplayTutorialForControls = false;
+		Game.Start(prefs);
+		Game.Ride("buttonTimeAttackClicked");
+		Game.Run("wait 10", "call InputController.gasDown");
+		Game.Until(() => TutorialController.isOpen, 20);
+		float left = GameController.timeAttackLeftTime;
+		Game.Run("click Got It", "wait 4");
+		Assert.True(GameController.timeAttackLeftTime < left);
+	}
+
+	[Fact]
 	public void FreeRideAsksForSpeedAndDensityFirstAndKeepsNoScore()
 	{
 		Game.Start();
