@@ -316,78 +316,78 @@ public class GameOverController : MonoBehaviour {
 
 		// The thresholds are independent checks, so a higher value queues every lower achievement
 		// too.
-		if (GameController.carController.maxGasDuration > 20.0f) {
+		if (GameController.carController.maxGasDuration > Constants.achievementNoBrakeBronzeDuration) {
 			Achievements.prepareAchievementForUnlock("ACHIEVEMENT_ID_GAS_20");
 		}
 
-		if (GameController.carController.maxGasDuration > 50.0f) {
+		if (GameController.carController.maxGasDuration > Constants.achievementNoBrakeSilverDuration) {
 			Achievements.prepareAchievementForUnlock("ACHIEVEMENT_ID_GAS_50");
 		}
 
-		if (GameController.carController.maxGasDuration > 90.0f) {
+		if (GameController.carController.maxGasDuration > Constants.achievementNoBrakeGoldDuration) {
 			Achievements.prepareAchievementForUnlock("ACHIEVEMENT_ID_GAS_90");
 		}
 
 		// getFinalDistance is in kilometres; multiplying by 1000 compares metres.
-		if (GameController.getFinalDistance() * 1000.0f >= 5000.0f) {
+		if (GameController.getFinalDistance() * 1000.0f >= Constants.achievementAroundTheWorldBronzeMetres) {
 			Achievements.prepareAchievementForUnlock("ACHIEVEMENT_ID_DISTANCE_5000");
 		}
 
-		if (GameController.getFinalDistance() * 1000.0f >= 15000.0f) {
+		if (GameController.getFinalDistance() * 1000.0f >= Constants.achievementAroundTheWorldSilverMetres) {
 			Achievements.prepareAchievementForUnlock("ACHIEVEMENT_ID_DISTANCE_15000");
 		}
 
-		if (GameController.getFinalDistance() * 1000.0f >= 20000.0f) {
+		if (GameController.getFinalDistance() * 1000.0f >= Constants.achievementAroundTheWorldGoldMetres) {
 			Achievements.prepareAchievementForUnlock("ACHIEVEMENT_ID_DISTANCE_20000");
 		}
 
-		if (GameController.getFinalScore() >= 10000.0f) {
+		if (GameController.getFinalScore() >= Constants.achievementTheChampionBronzeScore) {
 			Achievements.prepareAchievementForUnlock("ACHIEVEMENT_ID_SCORE_10000");
 		}
 
-		if (GameController.getFinalScore() >= 50000.0f) {
+		if (GameController.getFinalScore() >= Constants.achievementTheChampionSilverScore) {
 			Achievements.prepareAchievementForUnlock("ACHIEVEMENT_ID_SCORE_50000");
 		}
 
-		if (GameController.getFinalScore() >= 100000.0f) {
+		if (GameController.getFinalScore() >= Constants.achievementTheChampionGoldScore) {
 			Achievements.prepareAchievementForUnlock("ACHIEVEMENT_ID_SCORE_100000");
 		}
 
-		if (GameController.maxScoreMultiplier >= 10) {
+		if (GameController.maxScoreMultiplier >= Constants.achievementOnFireBronzeCount) {
 			Achievements.prepareAchievementForUnlock("ACHIEVEMENT_ID_MULTIPLIER_10");
 		}
 
-		if (GameController.maxScoreMultiplier >= 30) {
+		if (GameController.maxScoreMultiplier >= Constants.achievementOnFireSilverCount) {
 			Achievements.prepareAchievementForUnlock("ACHIEVEMENT_ID_MULTIPLIER_30");
 		}
 
-		if (GameController.maxScoreMultiplier >= 50) {
+		if (GameController.maxScoreMultiplier >= Constants.achievementOnFireGoldCount) {
 			Achievements.prepareAchievementForUnlock("ACHIEVEMENT_ID_MULTIPLIER_50");
 		}
 
 		if (ApplicationController.gameType == GameType.TIME_ATTACK) {
-			if (GameController.timeAttackTotalDuration >= 80.0f) {
+			if (GameController.timeAttackTotalDuration >= Constants.achievementCoffeeBreakBronzeDuration) {
 				Achievements.prepareAchievementForUnlock("ACHIEVEMENT_ID_TIME_ATTACK_80");
 			}
 
-			if (GameController.timeAttackTotalDuration >= 120.0f) {
+			if (GameController.timeAttackTotalDuration >= Constants.achievementCoffeeBreakSilverDuration) {
 				Achievements.prepareAchievementForUnlock("ACHIEVEMENT_ID_TIME_ATTACK_120");
 			}
 
-			if (GameController.timeAttackTotalDuration >= 150.0f) {
+			if (GameController.timeAttackTotalDuration >= Constants.achievementCoffeeBreakGoldDuration) {
 				Achievements.prepareAchievementForUnlock("ACHIEVEMENT_ID_TIME_ATTACK_150");
 			}
 		}
 
-		if (GameController.getFinalNearPass() >= 30) {
+		if (GameController.getFinalNearPass() >= Constants.achievementUndeathBronzeCount) {
 			Achievements.prepareAchievementForUnlock("ACHIEVEMENT_ID_NEAR_PASS_30");
 		}
 
-		if (GameController.getFinalNearPass() >= 50) {
+		if (GameController.getFinalNearPass() >= Constants.achievementUndeathSilverCount) {
 			Achievements.prepareAchievementForUnlock("ACHIEVEMENT_ID_NEAR_PASS_50");
 		}
 
-		if (GameController.getFinalNearPass() >= 80) {
+		if (GameController.getFinalNearPass() >= Constants.achievementUndeathGoldCount) {
 			Achievements.prepareAchievementForUnlock("ACHIEVEMENT_ID_NEAR_PASS_80");
 		}
 

@@ -940,24 +940,24 @@ public class GarageController: MonoBehaviour{
         }
     }
     /// <summary>
-    /// Bars are scaled against fixed maximums: speed 400, acceleration 100, handling and braking
+    /// Bars are scaled against the top values in Constants: speed 400, acceleration 100, handling and braking
     /// 250, nitro 8. For example, a maxSpeed of 200 fills half the bar. The upgrade bars use the
     /// same scale, so their extra length shows the gain.
     /// </summary>
     private void updateCarStats()
     {
-        barMaxSpeed.anchorMax=new Vector2(currentCar.carData.maxSpeed/400f,1);
-        barAcceleration.anchorMax=new Vector2(currentCar.carData.acceleration/100f,1);
-        barHandling.anchorMax=new Vector2(currentCar.carData.handling/250f,1);
-        barBraking.anchorMax=new Vector2(currentCar.carData.braking/250f,1);
-        barNitro.anchorMax=new Vector2(currentCar.carData.nitro/8f,1);
+        barMaxSpeed.anchorMax=new Vector2(currentCar.carData.maxSpeed/Constants.topMaxSpeed,1);
+        barAcceleration.anchorMax=new Vector2(currentCar.carData.acceleration/Constants.topAcceleration,1);
+        barHandling.anchorMax=new Vector2(currentCar.carData.handling/Constants.topHandling,1);
+        barBraking.anchorMax=new Vector2(currentCar.carData.braking/Constants.topBraking,1);
+        barNitro.anchorMax=new Vector2(currentCar.carData.nitro/Constants.topNitro,1);
 
         //uprgrades
-        barMaxSpeedUpgrade.anchorMax=new Vector2(currentCar.carData.upgradedMaxSpeed/400f,1);
-        barAccelerationUpgrade.anchorMax=new Vector2(currentCar.carData.upgradedAcceleration/100f,1);
-        barHandlingUpgrade.anchorMax=new Vector2(currentCar.carData.upgradedHandling/250f,1);
-        barBrakingUpgrade.anchorMax=new Vector2(currentCar.carData.upgradedBraking/250f,1);
-        barNitroUpgrade.anchorMax=new Vector2(currentCar.carData.upgradedNitro/8f,1);
+        barMaxSpeedUpgrade.anchorMax=new Vector2(currentCar.carData.upgradedMaxSpeed/Constants.topMaxSpeed,1);
+        barAccelerationUpgrade.anchorMax=new Vector2(currentCar.carData.upgradedAcceleration/Constants.topAcceleration,1);
+        barHandlingUpgrade.anchorMax=new Vector2(currentCar.carData.upgradedHandling/Constants.topHandling,1);
+        barBrakingUpgrade.anchorMax=new Vector2(currentCar.carData.upgradedBraking/Constants.topBraking,1);
+        barNitroUpgrade.anchorMax=new Vector2(currentCar.carData.upgradedNitro/Constants.topNitro,1);
     }
 
     void Update(){
