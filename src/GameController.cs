@@ -750,14 +750,14 @@ public class GameController : MonoBehaviour
 			}
 		}
 
-		if (willDisplayTutorialForHighSpeed && carController.currentSpeed > nearPassScore) {
+		if (willDisplayTutorialForHighSpeed && carController.currentSpeed > 100f) {
 			willDisplayTutorialForHighSpeed = false;
 			Time.timeScale = 0;
 			TutorialController.displayHighSpeed ();
 		}
 
 		if (ApplicationController.gameType != GameType.FREE_RIDE && gameStatus == GameStatus.INGAME) {
-			if (carController.currentSpeed >= nearPassScore) {
+			if (carController.currentSpeed >= 100f) {
 				currentHighSpeedDuration += Time.deltaTime;
 			}
 			else {
@@ -1329,9 +1329,8 @@ public class GameController : MonoBehaviour
 
 	public static int getFinalDistanceCoins ()
 	{
-		// Distance is in kilometres, so each kilometre gives 100 coins. nearPassScore here is used
-		// only as the number 100.
-		return (int)(finalDistance * nearPassScore);
+		// Distance is in kilometres, so each kilometre gives 100 coins.
+		return (int)(finalDistance * 100);
 	}
 
 	public static int getFinalNearPassCoins ()
