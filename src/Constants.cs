@@ -121,8 +121,8 @@ public class Constants : MonoBehaviour {
 	public const int analyticsDimensionIsOnline = 3;
 	
 	// analytics game constants
-	public const int ApplicationControllerDimensionControl = 1;
-	public const int ApplicationControllerDimensionCamera = 2;
+	public const int analyticsGameDimensionControl = 1;
+	public const int analyticsGameDimensionCamera = 2;
 	
 	// urls
 	public const string facebookAppLinkURL = "https://fb.me/YOUR_APP_LINK_ID";

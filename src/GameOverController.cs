@@ -96,7 +96,7 @@ public class GameOverController : MonoBehaviour {
 		GarnodorManager.mediationRewardedClosedEvent += mediationRewardedClosed;
 		GarnodorManager.mediationRewardedLoadedEvent += mediationRewardedLoaded;
 
-		ShowWatchAndLern(true);
+		ShowWatchAndEarn(true);
 	}
 
 	void OnDisable () {
@@ -132,7 +132,7 @@ public class GameOverController : MonoBehaviour {
 		}
 
 		// Shows the reward-ad button if an ad is ready; otherwise it asks for one to load.
-		ShowWatchAndLern(true);
+		ShowWatchAndEarn(true);
 
 		MissionsController.Mission mission = MissionsController.instance.GetCurrentMission();
 		// Past the last mission there is no current one; its number still comes from the saved id.
@@ -494,7 +494,7 @@ public class GameOverController : MonoBehaviour {
 
 
 		// Hides the reward button so the doubling can be claimed once per screen.
-		ShowWatchAndLern(false);
+		ShowWatchAndEarn(false);
 
 		DataController.instance.lastWatchAndEarnTime = Utilities.currentTimestamp;
 
@@ -520,7 +520,7 @@ public class GameOverController : MonoBehaviour {
 		Debug.Log("mediationRewardedLoaded");
 	}
 
-	private void ShowWatchAndLern(bool enabled) {
+	private void ShowWatchAndEarn(bool enabled) {
 		if (enabled) {
 			if (GarnodorTools.Mediation.IsRewardedReady()) {
 				if (ApplicationController.gameType == GameType.MISSIONS) {
@@ -540,7 +540,7 @@ public class GameOverController : MonoBehaviour {
 			}
 
 		}
-		Debug.Log("ShowWatchAndLern");
+		Debug.Log("ShowWatchAndEarn");
 	}
 
 	public void buttonMissionsPlayClicked (int missionId) {
@@ -554,15 +554,15 @@ public class GameOverController : MonoBehaviour {
 			ApplicationController.hideBanner();
 			MissionsController.MissionRules missionRules = mission.GetRules();
 			
-			LaneType missionLineType = LaneType.FOURLANES;
+			LaneType missionLaneType = LaneType.FOURLANES;
 			// Missions with a wrong-lane time rule need two-way traffic; all others use four
 			// lanes.
 			if (missionRules.IsRuleExist(MissionsController.RuleType.WrongLaneTime)) {
-				missionLineType = LaneType.TWOLANES;
+				missionLaneType = LaneType.TWOLANES;
 			}
 			
 			ApplicationController.gameType = GameType.MISSIONS;
-			ApplicationController.laneType = missionLineType;
+			ApplicationController.laneType = missionLaneType;
 			
 			LoadingController.display();
 			

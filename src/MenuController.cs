@@ -73,7 +73,7 @@ public class MenuController : MonoBehaviour
                 logoGO.SetActive(false);
                 dailyBonusIconGO.SetActive(false);
                 starterPackIconGO.SetActive(false);
-                ShowWatchAndLern(false);
+                ShowWatchAndEarn(false);
                 break;
             case MenuState.CARSELECT:
                 garageController.hide();
@@ -120,7 +120,7 @@ public class MenuController : MonoBehaviour
                 logoGO.SetActive(true);
                 displayMultiplayerOffer();
                 dailyBonusIconGO.SetActive(true);
-                ShowWatchAndLern(true);
+                ShowWatchAndEarn(true);
                 displayStarterPackIcon();
                 showMainMenuUI();
                 // Shows the first queued startup popup. Every later one runs only when the popup
@@ -256,7 +256,7 @@ public class MenuController : MonoBehaviour
     {
         // Reaches watchAndEarnIconGO even when the play-now screen is hidden, so the icon can
         // appear over the garage.
-        ShowWatchAndLern(true);
+        ShowWatchAndEarn(true);
         Debug.Log("mediationRewardedLoaded");
     }
     #endregion
@@ -692,7 +692,7 @@ public class MenuController : MonoBehaviour
     public void buttonWatchAndEarnClicked()
     {
         MenuSoundController.instance.playFromPool(AudioType.UI_CLICK);
-        ShowWatchAndLern(false);
+        ShowWatchAndEarn(false);
         GarnodorTools.Mediation.DisplayRewarded();
     }
 
@@ -721,7 +721,7 @@ public class MenuController : MonoBehaviour
         }
         dailyBonusIconGO.SetActive(false);
         starterPackIconGO.SetActive(false);
-        ShowWatchAndLern(false);
+        ShowWatchAndEarn(false);
 
         GarnodorTools.Analytics.LogEvent("Button", "Clicked", "Missions");
     }
@@ -788,7 +788,7 @@ public class MenuController : MonoBehaviour
         }
         dailyBonusIconGO.SetActive(false);
         starterPackIconGO.SetActive(false);
-        ShowWatchAndLern(false);
+        ShowWatchAndEarn(false);
 
         GarnodorTools.Analytics.LogEvent("Button", "Clicked", isMultiPlayer ? "Multiplayer" : "Singleplayer");
 
@@ -809,7 +809,7 @@ public class MenuController : MonoBehaviour
         logoGO.SetActive(false);
         dailyBonusIconGO.SetActive(false);
         starterPackIconGO.SetActive(false);
-        ShowWatchAndLern(false);
+        ShowWatchAndEarn(false);
         MenuController.menuState = MenuState.ROOMSELECT;
     }
 
@@ -1016,7 +1016,7 @@ public class MenuController : MonoBehaviour
         SharedMenusController.instance.levelActive = true;
     }
 
-    private void ShowWatchAndLern(bool enabled)
+    private void ShowWatchAndEarn(bool enabled)
     {
         if (enabled)
         {
@@ -1035,7 +1035,7 @@ public class MenuController : MonoBehaviour
         {
             watchAndEarnIconGO.SetActive(false);
         }
-        Debug.Log("ShowWatchAndLern");
+        Debug.Log("ShowWatchAndEarn");
     }
 
 
