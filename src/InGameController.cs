@@ -226,9 +226,7 @@ public class InGameController : MonoBehaviour
 
     public static string GarbageFreeString(System.Text.StringBuilder sb)
     {
-        string ret = (string)typeof(System.Text.StringBuilder).GetField("_str", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(sb);
-
-        return ret;
+        return (string)typeof(System.Text.StringBuilder).GetField("_str", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(sb);
     }
 
     /// <summary>
@@ -450,8 +448,8 @@ public class InGameController : MonoBehaviour
         Vector3 startScale = Vector3.one;
         Vector3 finalScale = Vector3.one * 0.7f;
 
-        float duration1 = 0.2f;
-        float duration2 = 0.1f;
+        float holdDuration = 0.2f;
+        float fadeDuration = 0.1f;
 
         // Real time is used instead of Time.time, so the countdown still advances when the time
         // scale is 0 before the race starts.
@@ -461,28 +459,28 @@ public class InGameController : MonoBehaviour
         timerLabel.enabled = true;
         timerLabel.text = "3";
 
-        timerLabel.color = new Color32(66, 139, 55, 255);
+        timerLabel.color = startColor;
 
         timerLabel.rectTransform.localScale = startScale;
 
-        while (Time.realtimeSinceStartup < begin + duration1)
+        while (Time.realtimeSinceStartup < begin + holdDuration)
         {
             yield return false;
         }
 
         begin = Time.realtimeSinceStartup;
 
-        while (Time.realtimeSinceStartup < begin + duration2)
+        while (Time.realtimeSinceStartup < begin + fadeDuration)
         {
-            timerLabel.color = Color.Lerp(startColor, finalColor, (Time.realtimeSinceStartup - begin) / duration2);
+            timerLabel.color = Color.Lerp(startColor, finalColor, (Time.realtimeSinceStartup - begin) / fadeDuration);
 
-            timerLabel.rectTransform.localScale = Vector3.Lerp(startScale, finalScale, (Time.realtimeSinceStartup - begin) / duration2);
+            timerLabel.rectTransform.localScale = Vector3.Lerp(startScale, finalScale, (Time.realtimeSinceStartup - begin) / fadeDuration);
 
             yield return false;
         }
 
         // 2
-        while (Time.realtimeSinceStartup < begin + duration1)
+        while (Time.realtimeSinceStartup < begin + holdDuration)
         {
             yield return false;
         }
@@ -495,25 +493,25 @@ public class InGameController : MonoBehaviour
 
         begin = Time.realtimeSinceStartup;
 
-        while (Time.realtimeSinceStartup < begin + duration1)
+        while (Time.realtimeSinceStartup < begin + holdDuration)
         {
             yield return false;
         }
 
         begin = Time.realtimeSinceStartup;
 
-        while (Time.realtimeSinceStartup < begin + duration2)
+        while (Time.realtimeSinceStartup < begin + fadeDuration)
         {
-            timerLabel.color = Color.Lerp(startColor, finalColor, (Time.realtimeSinceStartup - begin) / duration2);
+            timerLabel.color = Color.Lerp(startColor, finalColor, (Time.realtimeSinceStartup - begin) / fadeDuration);
 
-            timerLabel.rectTransform.localScale = Vector3.Lerp(startScale, finalScale, (Time.realtimeSinceStartup - begin) / duration2);
+            timerLabel.rectTransform.localScale = Vector3.Lerp(startScale, finalScale, (Time.realtimeSinceStartup - begin) / fadeDuration);
 
             yield return false;
         }
 
         begin = Time.realtimeSinceStartup;
 
-        while (Time.realtimeSinceStartup < begin + duration1)
+        while (Time.realtimeSinceStartup < begin + holdDuration)
         {
             yield return false;
         }
@@ -526,7 +524,7 @@ public class InGameController : MonoBehaviour
 
         begin = Time.realtimeSinceStartup;
 
-        while (Time.realtimeSinceStartup < begin + duration1)
+        while (Time.realtimeSinceStartup < begin + holdDuration)
         {
             yield return false;
         }
@@ -534,18 +532,18 @@ public class InGameController : MonoBehaviour
         // 1
         begin = Time.realtimeSinceStartup;
 
-        while (Time.realtimeSinceStartup < begin + duration2)
+        while (Time.realtimeSinceStartup < begin + fadeDuration)
         {
-            timerLabel.color = Color.Lerp(startColor, finalColor, (Time.realtimeSinceStartup - begin) / duration2);
+            timerLabel.color = Color.Lerp(startColor, finalColor, (Time.realtimeSinceStartup - begin) / fadeDuration);
 
-            timerLabel.rectTransform.localScale = Vector3.Lerp(startScale, finalScale, (Time.realtimeSinceStartup - begin) / duration2);
+            timerLabel.rectTransform.localScale = Vector3.Lerp(startScale, finalScale, (Time.realtimeSinceStartup - begin) / fadeDuration);
 
             yield return false;
         }
 
         begin = Time.realtimeSinceStartup;
 
-        while (Time.realtimeSinceStartup < begin + duration1)
+        while (Time.realtimeSinceStartup < begin + holdDuration)
         {
             yield return false;
         }
@@ -564,18 +562,18 @@ public class InGameController : MonoBehaviour
 
         begin = Time.realtimeSinceStartup;
 
-        while (Time.realtimeSinceStartup < begin + duration1)
+        while (Time.realtimeSinceStartup < begin + holdDuration)
         {
             yield return false;
         }
 
         begin = Time.realtimeSinceStartup;
 
-        while (Time.realtimeSinceStartup < begin + duration2)
+        while (Time.realtimeSinceStartup < begin + fadeDuration)
         {
-            timerLabel.color = Color.Lerp(startColor, finalColor, (Time.realtimeSinceStartup - begin) / duration2);
+            timerLabel.color = Color.Lerp(startColor, finalColor, (Time.realtimeSinceStartup - begin) / fadeDuration);
 
-            timerLabel.rectTransform.localScale = Vector3.Lerp(startScale, finalScale, (Time.realtimeSinceStartup - begin) / duration2);
+            timerLabel.rectTransform.localScale = Vector3.Lerp(startScale, finalScale, (Time.realtimeSinceStartup - begin) / fadeDuration);
 
             yield return false;
         }
@@ -584,7 +582,7 @@ public class InGameController : MonoBehaviour
 
         begin = Time.realtimeSinceStartup;
 
-        while (Time.realtimeSinceStartup < begin + duration1)
+        while (Time.realtimeSinceStartup < begin + holdDuration)
         {
             yield return false;
         }
@@ -782,8 +780,7 @@ public class InGameController : MonoBehaviour
     /// </summary>
     public void ShowMissionBar(bool enabled)
     {
-        MissionsController.Mission mission;
-        mission = MissionsController.instance.GetCurrentMission();
+        MissionsController.Mission mission = MissionsController.instance.GetCurrentMission();
         if (mission != null)
         {
             currentMission.missionObj.SetActive(enabled);

@@ -65,39 +65,34 @@ public class MissionsUIController : MonoBehaviour
 		{
 			GameObject missionItem = Instantiate(Resources.Load("UI/MissionPanelItem") as GameObject) as GameObject;
 			
-			Transform butonPlay = missionItem.transform.Find("buttonPlay");
+			Transform buttonPlay = missionItem.transform.Find("buttonPlay");
 			
-			Transform missionTitle = missionItem.transform.Find("title");
-			Text string_missionTitle = missionTitle.GetComponent<Text>();
-			string_missionTitle.text = missions[i].title;
+			missionItem.transform.Find("title").GetComponent<Text>().text = missions[i].title;
 			
-			Transform awardCoinAmount = missionItem.transform.Find("awardPanel/amount");
-			Text string_awardCoinAmount = awardCoinAmount.GetComponent<Text>();
-			string_awardCoinAmount.text = missions[i].prizeCoin.ToString();
+			missionItem.transform.Find("awardPanel/amount").GetComponent<Text>().text = missions[i].prizeCoin.ToString();
 			
 			// Copied into a per-iteration local so that each listener captures its own id rather
 			// than the loop variable.
 			int missionId = missions[i].id;
-			butonPlay.GetComponent<Button>().onClick.AddListener(() => {
+			buttonPlay.GetComponent<Button>().onClick.AddListener(() => {
 				buttonMissionsPlayClicked(missionItem, missionId);
 			});
 			
-			Transform butonCheck = missionItem.transform.Find("iconCheck");
-			Image butonCheckImage = butonCheck.GetComponent<Image>();
+			Image iconCheckImage = missionItem.transform.Find("iconCheck").GetComponent<Image>();
 			
-			bool butonCheckEnabled = false;
+			bool iconCheckEnabled = false;
 			if(currentMissionId > missions[i].id)
 			{
-				butonCheckEnabled = true;
+				iconCheckEnabled = true;
 			}
 			
-			butonCheckImage.enabled = butonCheckEnabled;
-			butonPlay.gameObject.SetActive(!butonCheckEnabled);
+			iconCheckImage.enabled = iconCheckEnabled;
+			buttonPlay.gameObject.SetActive(!iconCheckEnabled);
 			
 			if(currentMissionId < missions[i].id)
 			{
-				butonPlay.gameObject.SetActive(false);
-				butonCheckImage.enabled = false;
+				buttonPlay.gameObject.SetActive(false);
+				iconCheckImage.enabled = false;
 			}
 			
 			RawImage bg = missionItem.GetComponent<RawImage>();
@@ -114,9 +109,7 @@ public class MissionsUIController : MonoBehaviour
 				missionItem.GetComponent<ScrollRawImage>().enabled = false;
 			}
 			
-			Transform missionNumber = missionItem.transform.Find("iconAreaLeft/number");
-			Text string_missionNumber = missionNumber.GetComponent<Text>();
-			string_missionNumber.text = missions[i].id.ToString();
+			missionItem.transform.Find("iconAreaLeft/number").GetComponent<Text>().text = missions[i].id.ToString();
 			
 			missionItem.transform.SetParent(scrollContent.transform);
 			missionItem.transform.localPosition = Vector3.zero;
@@ -152,7 +145,6 @@ public class MissionsUIController : MonoBehaviour
 		
 		if(mission != null)
 		{
-			Transform butonPlay = missionObj.transform.Find("buttonPlay");
 			hide();
 			
 			MissionsController.MissionRules rules = mission.GetRules();
