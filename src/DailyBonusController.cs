@@ -164,12 +164,12 @@ public class DailyBonusController : MonoBehaviour
 		// update GUI
 		
 		// start day number
-		int dn = Mathf.Max(nextBonusDayNumber-1, 1);
-		int ni = 0;
-		for (int day = dn; day < dn + 4; day++)
+		int startDay = Mathf.Max(nextBonusDayNumber-1, 1);
+		int panelIndex = 0;
+		for (int day = startDay; day < startDay + 4; day++)
 		{
 			// dailyBonuses must hold at least four panels.
-			DailyBonus b = dailyBonuses[ni];
+			DailyBonus b = dailyBonuses[panelIndex];
 			DailyBonus db = bonusForDay(day);
 			
 			// set day label 
@@ -262,7 +262,7 @@ public class DailyBonusController : MonoBehaviour
 			
 
 			
-			ni ++;
+			panelIndex ++;
 		}
 		
 	}

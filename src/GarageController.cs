@@ -852,8 +852,7 @@ public class GarageController: MonoBehaviour{
     /// </summary>
     private void updateCarColors()
     {
-        int count=colorsTab.container.transform.childCount;
-        if (count>0){
+        if (colorsTab.container.transform.childCount>0){
             return;
         }
         for (int i=0;i<currentCar.carData.availableColors.Length;i++)
@@ -884,14 +883,13 @@ public class GarageController: MonoBehaviour{
     private void updateCarTires()
     {
         Transform tireChild=tiresTab.container.transform.GetChild(0);
-        int count=tireChild.childCount;
-        if (count>0){
+        if (tireChild.childCount>0){
             return;
         }
         for (int i=0;i<currentCar.carData.availableTires.Length;i++)
         {
-            CarTire col=currentCar.carData.availableTires[i];
-            col.index=i;
+            CarTire tire=currentCar.carData.availableTires[i];
+            tire.index=i;
         }
         for (int i=0;i<currentCar.carData.availableTires.Length;i++)
         {
@@ -912,14 +910,13 @@ public class GarageController: MonoBehaviour{
     private void updateCarDecals()
     {
         Transform decalChild=decalsTab.container.transform.GetChild(0);
-        int count=decalChild.childCount;
-        if (count>0){
+        if (decalChild.childCount>0){
             return;
         }
         for (int i=0;i<currentCar.carData.availableDecals.Length;i++)
         {
-            CarDecal col=currentCar.carData.availableDecals[i];
-            col.index=i;
+            CarDecal decal=currentCar.carData.availableDecals[i];
+            decal.index=i;
         }
         for (int i=0;i<currentCar.carData.availableDecals.Length;i++)
         {

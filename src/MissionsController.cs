@@ -240,9 +240,7 @@ public class MissionsController : MonoBehaviour
 		/// </summary>
 		void ParseRules(string Rules)
 		{
-			string[] temp = Rules.Split(';');
-
-			foreach(string value in temp)
+			foreach(string value in Rules.Split(';'))
 			{
 				string[] items = value.Split(':');
 				if(items.Length == 2)
@@ -261,12 +259,12 @@ public class MissionsController : MonoBehaviour
 		void TranslateTitle()
 		{
 			string translatedTitle = I2.Loc.LocalizationManager.GetTermTranslation("mission"+(int)type, false);
-			List<string> arr = new List<string>();
+			List<string> ruleValues = new List<string>();
 			foreach(KeyValuePair<RuleType, int> pair in rules.GetRulesArray()) {
-				arr.Add(rules.GetRuleValue(pair.Key).ToString());
+				ruleValues.Add(rules.GetRuleValue(pair.Key).ToString());
 			}
 			try {
-				title = String.Format(translatedTitle, arr.ToArray());	
+				title = String.Format(translatedTitle, ruleValues.ToArray());	
 			}
 			catch (Exception err) {
 				Console.WriteLine(err);
