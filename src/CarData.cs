@@ -89,8 +89,7 @@ public class CarData
 		{ 
 			// The stored index is used directly, so it must be within availableColors or the read
 			// throws.
-			int c = DataController.instance.getLastSelectedColorForCar(model);
-			return availableColors[c]; 
+			return availableColors[DataController.instance.getLastSelectedColorForCar(model)]; 
 		} 
 		set { DataController.instance.setLastSelectedColorForCar(model, value.index); } 
 	}
@@ -98,8 +97,7 @@ public class CarData
 	public CarDecal lastSelectedDecal { 
 		get 
 		{ 
-			int d = DataController.instance.getLastSelectedDecalForCar(model);
-			return availableDecals[d]; 
+			return availableDecals[DataController.instance.getLastSelectedDecalForCar(model)]; 
 		} 
 		set { DataController.instance.setLastSelectedDecalForCar(model, value.index); } 
 	}
@@ -107,8 +105,7 @@ public class CarData
 	public CarTire lastSelectedTire { 
 		get 
 		{ 
-			int t = DataController.instance.getLastSelectedTiresForCar(model);
-			return availableTires[t]; 
+			return availableTires[DataController.instance.getLastSelectedTiresForCar(model)]; 
 		} 
 		set { DataController.instance.setLastSelectedTiresForCar(model, value.index); } 
 	}

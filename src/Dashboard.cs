@@ -45,7 +45,6 @@ public class Dashboard : MonoBehaviour {
 	{
 		if (indicatorType == IndicatorType.Analog) 
 		{
-			Quaternion rot = Quaternion.identity;
 			float value = 0;
 			if (dashboardType == DashboardType.Speedometer)
 				value = carController.currentSpeed;
@@ -57,8 +56,7 @@ public class Dashboard : MonoBehaviour {
 			
 			// Keeps the current x and y and sets only z: half of maxValue points midway between
 			// minAngle and maxAngle.
-			rot = Quaternion.Euler(analog.localEulerAngles.x, analog.localEulerAngles.y, minAngle + (value / maxValue) * (maxAngle - minAngle));
-			analog.localRotation = rot;
+			analog.localRotation = Quaternion.Euler(analog.localEulerAngles.x, analog.localEulerAngles.y, minAngle + (value / maxValue) * (maxAngle - minAngle));
 		}
 		else if (indicatorType == IndicatorType.Digital)
 		{

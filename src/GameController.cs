@@ -800,11 +800,10 @@ public class GameController : MonoBehaviour
 				nextIngameData = MultiplayerConnection.GameData.MultiplayerData.GetNextIngameData ();
 			}
 
-			var gameTime = multiplayerGameTime;
 			// Replays at most one recorded opponent event per frame, and only once the local race
 			// clock has reached that event's timestamp. Several due events drain over consecutive
 			// frames, one per frame.
-			if (nextIngameData != null && nextIngameData.Time <= gameTime) {
+			if (nextIngameData != null && nextIngameData.Time <= multiplayerGameTime) {
 					if (nextIngameData.DataType == 1) { // Crash data
 						IngameDataCrash nextData = (IngameDataCrash)nextIngameData;
 						
