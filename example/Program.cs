@@ -1,4 +1,4 @@
-// The start: builds the scene "mainmenu", runs frames and takes one typed command a line (DESIGN.md "The start").
+// The start: builds the scene "mainmenu", runs frames and takes one typed command a line.
 using System;
 using System.Collections;
 using System.Collections.Generic;
