@@ -268,13 +268,11 @@ public class GameController : MonoBehaviour
 		levelController = level.GetComponent<LevelController> ();
 
 		if (ApplicationController.gameType == GameType.MULTIPLAYER) {
-			string trafficPath = "General/" + "MultiPlayerTrafficController";
-			GameObject traffic = Instantiate(Resources.Load(trafficPath) as GameObject) as GameObject;
+			GameObject traffic = Instantiate(Resources.Load("General/MultiPlayerTrafficController") as GameObject) as GameObject;
 			multiplayerTrafficController = traffic.GetComponent<MultiPlayerTrafficController>();
 		}
 		else {
-			string trafficPath = "General/" + "TrafficControllerLow";
-			GameObject traffic = Instantiate (Resources.Load (trafficPath) as GameObject) as GameObject;
+			GameObject traffic = Instantiate (Resources.Load ("General/TrafficControllerLow") as GameObject) as GameObject;
 			trafficController = traffic.GetComponent<TrafficController> ();
 		}
 
