@@ -937,8 +937,8 @@ public class GarageController: MonoBehaviour{
         }
     }
     /// <summary>
-    /// Bars are scaled against the top values in Constants: speed 400, acceleration 100, handling and braking
-    /// 250, nitro 8. For example, a maxSpeed of 200 fills half the bar. The upgrade bars use the
+    /// Bars are scaled against the top values in Constants: speed 400, acceleration 100, handling
+    /// and braking 250, nitro 8. For example, a maxSpeed of 200 fills half the bar. The upgrade bars use the
     /// same scale, so their extra length shows the gain.
     /// </summary>
     private void updateCarStats()
